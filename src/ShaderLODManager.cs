@@ -1,0 +1,65 @@
+using UnityEngine;
+
+// script for setting shader LOD level based on the nearest object (only uses meshrenderers)
+
+public class ShaderLODManager : MonoBehaviour
+{
+	/// <summary>
+	/// Distances are compared squared, so these are world units. maxLodDist should stay below
+	/// medLodDist.
+	/// </summary>
+	public float maxLodDist = 85;
+	public float medLodDist = 125;
+	GameObject[] _objects;										// cached list of system root objects
+
+	void Start()
+	{
+		_objects = GameObject.FindGameObjectsWithTag("System");
+	}
+
+	void Update()
+	{
+		if (_objects.Length == 0)
+		{
+			return;
+		}
+
+		// Squared-distance sentinel, roughly 1000 units. Objects farther away are never chosen.
+		float maxDot = 1000000.0f;								// find nearest object, shader pair
+		Shader maxShader = null;
+		foreach (GameObject o in _objects)
+		{
+			MeshRenderer r = o.GetComponent<MeshRenderer>();
+			if (r != null)
+			{
+				Vector3 vec = (o.transform.position - Camera.main.transform.position);
+				float dot = Vector3.Dot(vec, vec);
+				if (dot < maxDot)
+				{
+					maxDot = dot;
+					// Renderer.material creates an instance per renderer. maximumLOD is still set
+					// on the shader asset, so it affects every material using that shader.
+					maxShader = r.material.shader;
+				}
+			}
+		}
+		if (maxShader == null)
+		{
+			return;
+		}
+		// Example: 100 units gives 10000, which is not under 7225 but is under 15625, so LOD is
+		// 100.
+		if (maxDot < maxLodDist * maxLodDist) 
+		{
+			maxShader.maximumLOD = 200;
+		}
+		else if (maxDot < medLodDist * medLodDist) 
+		{
+			maxShader.maximumLOD = 100;
+		}
+		else 
+		{
+			maxShader.maximumLOD = 90;
+		}
+	}
+}
