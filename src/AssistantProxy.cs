@@ -1,4 +1,3 @@
-using App.Components;
 using App.Controllers;
 using App.Data;
 using App.Models;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Unity.Components.Core;
 using Unity.Components.Logs;
 using UnityEngine;
 

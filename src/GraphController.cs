@@ -1,4 +1,3 @@
-using Unity.Components.Base;
 using Unity.Components.Logs;
 using Unity.Components.Pathfinding;
 using Unity.Components.Scene;

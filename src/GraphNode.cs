@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Unity.Components.Base;
 using Unity.Components.Logs;
-using Unity.Components.Rx;
 using UnityEngine;
 using UnityEngine.UI;
 

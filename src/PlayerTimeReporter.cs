@@ -1,4 +1,3 @@
-using Unity.Components.Core;
 using Unity.Components.Scene;
 using UnityEngine;
 

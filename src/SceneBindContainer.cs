@@ -52,10 +52,34 @@ public class SceneBindAttribute : Attribute
 		ForceToGlobalSearch = forceToGlobalSearch;
 	}
 	
+	/// <summary>
+	/// The named form. logException: log an error when the path is missing; startActive: find the
+	/// object by path even when inactive, and activate it; weak: no warning when not bound;
+	/// recursive: as forceToGlobalSearch; isOptional: never create, no warning when absent.
+	/// </summary>
+	public SceneBindAttribute(string path = null, bool createIfNotExist = false, bool forceToGlobalSearch = false,
+		bool logException = false, bool startActive = false, bool weak = false, bool recursive = false,
+		bool isOptional = false)
+	{
+		Path = path;
+		CreateIfNotExist = createIfNotExist;
+		ForceToGlobalSearch = forceToGlobalSearch;
+		LogException = logException;
+		StartActive = startActive;
+		Weak = weak;
+		Recursive = recursive;
+		IsOptional = isOptional;
+	}
+	
 	public  string            Path { get; private set; }
 	public  bool              CreateIfNotExist { get; private set; }
 	public  bool              ForceToGlobalSearch { get; private set; }
 	public  Type              Type { get; private set; }
+	public  bool              LogException { get; private set; }
+	public  bool              StartActive { get; private set; }
+	public  bool              Weak { get; private set; }
+	public  bool              Recursive { get; private set; }
+	public  bool              IsOptional { get; private set; }
 }
 
 /// <summary>
@@ -111,9 +135,13 @@ public class SceneBindContainer
 				if (!string.IsNullOrEmpty(attribute.Path))
 				{
 					Transform    item;
-					if (bindingBase == null || attribute.ForceToGlobalSearch)
+					if (bindingBase == null || attribute.ForceToGlobalSearch || attribute.Recursive)
 					{
 						item = Scene.GetObject(attribute.Path, typeof(Transform)) as Transform;
+						if (item == null && attribute.StartActive)
+						{
+							item = FindInactive(attribute.Path);
+						}
 					}
 					else
 					{
@@ -121,12 +149,20 @@ public class SceneBindContainer
 					}
 					if (item == null)
 					{
-						// A missing path is skipped silently: no warning and the field is left as
-						// it was.
+						// A missing path is skipped: the field is left as it was, and only
+						// LogException reports it.
+						if (attribute.LogException)
+						{
+							Log.Error("unable to bind {0} {1}: path '{2}' not found", t.Name, field.Name, attribute.Path);
+						}
 						continue;
 					}
 					var        go = item.gameObject;
-					if (attribute.CreateIfNotExist)
+					if (attribute.StartActive)
+					{
+						go.SetActive(true);
+					}
+					if (attribute.CreateIfNotExist && !attribute.IsOptional)
 					{
 						obj = Scene.GetOrCreate(go, t);
 					}
@@ -137,7 +173,7 @@ public class SceneBindContainer
 				}
 				else
 				{
-					if (attribute.CreateIfNotExist)
+					if (attribute.CreateIfNotExist && !attribute.IsOptional)
 					{
 						obj = Scene.FindOrCreate(t, bindingBase);
 					}
@@ -153,12 +189,28 @@ public class SceneBindContainer
 				{
 					result.Add(value);
 				}
-				else
+				else if (!attribute.Weak && !attribute.IsOptional)
 				{
-					Log.Warning("unable to bind '{0}', not found", attribute.Path);
+					Log.Warning("unable to bind {0} {1}, not found", t.Name, field.Name);
 				}
 			}
 		}
 		return result;
+	}
+	
+	/// <summary>
+	/// Transform.Find sees inactive children, so the path is looked for under every active object.
+	/// </summary>
+	static Transform FindInactive(string path)
+	{
+		foreach (var t in UnityEngine.Object.FindObjectsOfType<Transform>())
+		{
+			var item = t.Find(path);
+			if (item != null)
+			{
+				return item;
+			}
+		}
+		return null;
 	}
 }

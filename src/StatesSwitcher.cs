@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using App.Data;
 using UnityEngine;
 using Unity.Components.Logs;
-using Unity.Components.Core;
 using Unity.Components.Events;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using Unity.Components.LookInput;
 using Unity.Components.Logs;
 using Unity.Components.Scene;
 using UnityEngine;

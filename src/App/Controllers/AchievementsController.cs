@@ -1,7 +1,6 @@
 using App.Models;
 using App.Stats;
 using App.Views.Meta;
-using Unity.Components.Audio;
 using Unity.Components.Scene;
 
 

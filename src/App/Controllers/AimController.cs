@@ -1,6 +1,5 @@
 using App.Views;
 using Unity.Components.Scene;
-using Unity.Components.Serialization;
 using UnityEngine;
 
 namespace App.Controllers

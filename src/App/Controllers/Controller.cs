@@ -6,14 +6,11 @@ namespace App.Controllers
 	using Unity.Components.Events;
 	using Unity.Components.Scene;
 	using Unity.Components.Logs;
-	using Unity.Components.Selector;
 	using Unity.Components.SoundsManager;
 	using UnityEngine;
-	using UnityEngine.SceneManagement;
 	using Meta;
 	using Racing;
 	using System.Collections.Generic;
-	using Tools;
 
 	/// <summary>
 	/// Drives the scene cycle: each state's controller reports done, the screen fades out, and the

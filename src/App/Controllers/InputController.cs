@@ -1,13 +1,11 @@
 namespace App.Controllers
 {
-	using Tools;
 	using StartMenu;
 	using UnityEngine;
 	using UnityEngine.EventSystems;
 	using UnityEngine.UI;
 	using UnityEngine.XR;
 	using Unity.Components.Logs;
-	using Cameras;
 
 	/// <summary>
 	/// Turns raw mouse, keyboard, gamepad and touch input into view-model events. Input is handled

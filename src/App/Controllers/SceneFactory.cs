@@ -31,7 +31,7 @@ namespace App.Controllers
 		/// </summary>
 		public static GameObject Instantiate(string path)
 		{
-			GameObject prot = Resources.Load(path) as GameObject;
+			GameObject prot = UnityEngine.Resources.Load(path) as GameObject;
 			if (prot != null)
 			{
 				return Object.Instantiate(prot);
@@ -42,7 +42,7 @@ namespace App.Controllers
 
 		public static GameObject InstantiateOrPrimitive(string path)
 		{
-			return InstantiateOrPrimitive(Resources.Load(path) as GameObject);
+			return InstantiateOrPrimitive(UnityEngine.Resources.Load(path) as GameObject);
 		}
 
 		/// <summary>

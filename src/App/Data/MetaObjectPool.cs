@@ -1,6 +1,4 @@
-using Unity.Components.Datasheet;
 using Unity.Components.Scene;
-using Unity.Components.Utils;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

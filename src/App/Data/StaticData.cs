@@ -7,20 +7,29 @@ namespace App.Data
 {
     public class StaticData
     {
+        /// <summary>
+        /// A text row; nested so it does not clash with UnityEngine.UI.Text.
+        /// </summary>
+        public class Text
+        {
+            public string Key;
+            public string Value;
+        }
+
         public List<Text> Texts = new List<Text>();
         public Config Config;
-        public Settings Settings;
-        public List<MetaObjectPoolItem> MetaObjectsRollPool;
+        public Settings Settings = new Settings();
+        public List<MetaObjectPoolItem> MetaObjectsRollPool = new List<MetaObjectPoolItem>();
         public List<ItemData> Items = new List<ItemData>();
-        public List<AssistantAction> Assistant;
-        public List<CarouselItem> Carousel;
-        public List<Dialog> Dialogs;
-        public List<ScoreItem> RacingScores;
-        public List<ComplexitySet> ComplexitySets;
-        public List<MetaObjectData> MetaObjects;
-        public List<RacingGenerationParams> RacingParams;
-        public List<TreeGenerationParams> TreeParams;
-        public List<RacingObjectDistribution> RacingDistributions;
+        public List<AssistantAction> Assistant = new List<AssistantAction>();
+        public List<CarouselItem> Carousel = new List<CarouselItem>();
+        public List<Dialog> Dialogs = new List<Dialog>();
+        public List<ScoreItem> RacingScores = new List<ScoreItem>();
+        public List<ComplexitySet> ComplexitySets = new List<ComplexitySet>();
+        public List<MetaObjectData> MetaObjects = new List<MetaObjectData>();
+        public List<RacingGenerationParams> RacingParams = new List<RacingGenerationParams>();
+        public List<TreeGenerationParams> TreeParams = new List<TreeGenerationParams>();
+        public List<RacingObjectDistribution> RacingDistributions = new List<RacingObjectDistribution>();
 
         bool _textsInited;
         Dictionary<string, string> _texts;

@@ -1,5 +1,4 @@
 using App.Data;
-using App.Objects;
 using Unity.Components.Events;
 using UnityEngine;
 

@@ -1,6 +1,4 @@
 using App.Data;
-using App.Objects;
-using App.Utils;
 using UnityEngine;
 using Unity.Components.Events;
 using Unity.Components.Logs;

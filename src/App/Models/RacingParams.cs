@@ -1,7 +1,6 @@
 using App.Data;
 using Unity.Components.Events;
 using UnityEngine;
-using Range = App.Data.Range;
 
 namespace App.Models
 {

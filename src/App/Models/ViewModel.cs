@@ -1,6 +1,5 @@
 using App.Controllers;
 using App.Data;
-using App.Messages;
 using App.Views;
 using App.Views.Meta;
 using Unity.Components.Events;

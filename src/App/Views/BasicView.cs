@@ -39,16 +39,6 @@ namespace App.Views
             SetActive(root, root.GetComponent<Canvas>(), enabled);
         }
 
-        public static void SetActive(GameObject root, Canvas c, bool enabled)
-        {
-            // Objects without a Canvas are just activated or deactivated.
-            if (c != null)
-            {
-                c.enabled = enabled;
-            }
-            root.SetActive(enabled);
-        }
-
         public virtual void Switch()
         {
             if (IsEnabled)

@@ -68,7 +68,7 @@ namespace App.Views
             if (item == null) {
                 return null;
             }
-            return Resources.Load<Sprite>("Carousel/" + item.ToLowerInvariant());
+            return UnityEngine.Resources.Load<Sprite>("Carousel/" + item.ToLowerInvariant());
         }
 
         private string GetCurrentText()

@@ -1,13 +1,10 @@
 using System;
 using App;
-using App.Components;
 using Unity.Components;
 using Unity.Components.Events;
 using Unity.Components.Logs;
 using Unity.Components.SoundsManager;
 using Unity.Components.SoundsManager.Tools;
-using Data;
-using Controllers;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,10 +1,5 @@
-using App.Components;
-using Controllers;
-using SimpleJSON;
 using UnityEngine;
 using UnityEngine.UI;
-using App.Components.DataBinding;
-using Unity.Components.Scenes;
 
 namespace App.Views
 {

@@ -2,12 +2,9 @@ using System;
 using Unity.Components.Events;
 using Unity.Components.Logs;
 using Unity.Components.SoundsManager;
-using App.Components;
 using UnityEngine;
 using UnityEngine.UI;
-using App.Components.Gallery;
 using App.Controllers;
-using App.Controllers.Localization;
 
 namespace App.Views
 {

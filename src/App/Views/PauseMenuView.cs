@@ -1,4 +1,3 @@
-using App.Components;
 using App.Controllers;
 using Unity.Components.Events;
 using UnityEngine;

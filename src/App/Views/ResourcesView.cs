@@ -2,7 +2,6 @@ using System;
 using UnityEngine.UI;
 using Unity.Components.Events;
 using App;
-using App.Components;
 using App.Controllers;
 using App.Models;
 using UnityEngine;

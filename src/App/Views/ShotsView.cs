@@ -1,14 +1,8 @@
 using System;
 using UnityEngine.UI;
-using Unity.Components.Cameras;
 using Unity.Components.Events;
-using Controllers;
 using Unity.Components.Logs;
 using Unity.Components.SoundsManager;
-using App.Components;
-using Components;
-using Data;
-using Models;
 using UnityEngine;
 
 namespace App.Views

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Unity.Components.SoundsManager;
 using Unity.Components.SoundsManager.Tools;
-using App.Components;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

@@ -1,4 +1,3 @@
-using App.Components;
 using UnityEngine;
 using UnityEngine.UI;
 using App.Views;

@@ -1,8 +1,6 @@
 using System.Collections;
 using App.Models;
-using App.Ui;
 using Localization;
-using Plugins;
 using Unity.Components;
 using Unity.Components.Logs;
 using Unity.Components.Scene;

@@ -139,7 +139,7 @@ namespace App.Controllers.Meta
             // Closing the end screen restarts the whole app with saving, and does not return to
             // the map.
             _egView.Disable();
-            _controller.RestartApp(save: true);
+            _controller.RestartApp(gameEnded: true);
         }
 
         private void OnRootCandidateUpdated()

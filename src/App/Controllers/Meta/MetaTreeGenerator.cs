@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Unity.Components.Extentions;
 using App.Models;
 
 namespace App.Controllers.Meta

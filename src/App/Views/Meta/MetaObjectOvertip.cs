@@ -191,7 +191,7 @@ namespace App.Views.Meta
 			// Reports the node's object type, or None when no node is set, so listeners can tell
 			// which tooltip opened.
 			ActiveComponent._viewModel.OvertipSwitched.Invoke(_node != null ? _node.MetaObject.Data.Type : MetaObjectType.None, true);
-			SoundsManager.Sound.PlayUI(SoundConfig.TooltipWindowOpen);
+			Unity.Components.SoundsManager.Sound.PlayUI(SoundConfig.TooltipWindowOpen);
 			base.OnACEnabled();
 		}
 
@@ -206,7 +206,7 @@ namespace App.Views.Meta
 
 		private void OnActivated(TargetedUI sender)
 		{
-			SoundsManager.Sound.PlayUI(SoundConfig.Click);
+			Unity.Components.SoundsManager.Sound.PlayUI(SoundConfig.Click);
 			Selected.Invoke(this);
 		}
 

@@ -1,4 +1,3 @@
-using Data;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -134,7 +133,7 @@ namespace App.Views.Meta
 
 			StartCoroutine(MoveCurrentItem(a3DPosition));
 
-			SoundsManager.Sound.PlayUI(SoundConfig.StatusProgress);
+			Unity.Components.SoundsManager.Sound.PlayUI(SoundConfig.StatusProgress);
 
 			if (_currentIndex > old)
 			{

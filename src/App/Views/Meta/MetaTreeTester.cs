@@ -6,7 +6,6 @@ using App.Data;
 using App.Models;
 using Unity.Components;
 using UnityEngine;
-using UnityEngine.PlayerLoop;
 using Log = Unity.Components.Logs.Log;
 
 namespace App.Views.Meta

@@ -3,7 +3,6 @@ using App.Controllers;
 using App.Data;
 using App.Models;
 using Localization;
-using Plugins;
 using Unity.Components;
 using UnityEngine;
 using UnityEngine.UI;

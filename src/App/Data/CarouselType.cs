@@ -1,0 +1,17 @@
+namespace App.Data
+{
+    /// <summary>
+    /// The carousels of the static data, one CarouselItem each.
+    /// </summary>
+    public enum CarouselType
+    {
+        Start,
+        Intro,
+        MetaGameHowTo,
+        OutroNormal,
+        OutroGood,
+        RacingHowTo,
+        RacingControlHowTo,
+        ShootingHowTo
+    }
+}

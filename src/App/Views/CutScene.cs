@@ -1,0 +1,12 @@
+namespace App.Views
+{
+    /// <summary>
+    /// The cut scenes CutSceneView can play.
+    /// </summary>
+    public enum CutScene
+    {
+        Intro,
+        Win,
+        Defeat
+    }
+}

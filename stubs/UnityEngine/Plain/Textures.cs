@@ -1,0 +1,84 @@
+// Engine stand-in: textures (plain: sizes and settings kept, no pixels drawn).
+namespace UnityEngine
+{
+	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+	public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Default = 7 }
+	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
+	public enum CubemapFace { Unknown = -1, PositiveX = 0, NegativeX = 1, PositiveY = 2, NegativeY = 3, PositiveZ = 4, NegativeZ = 5 }
+
+	public class Texture : Object
+	{
+		public virtual int width { get; set; }
+		public virtual int height { get; set; }
+		public TextureWrapMode wrapMode { get; set; }
+	}
+
+	/// <summary>A texture that keeps the pixels set on it.</summary>
+	public sealed class Texture2D : Texture
+	{
+		private Color[] _pixels;
+
+		public Texture2D(int width, int height, TextureFormat format, bool mipChain)
+		{
+			this.width = width;
+			this.height = height;
+			_pixels = new Color[width * height];
+		}
+
+		public void SetPixels(Color[] colors) => _pixels = (Color[])colors.Clone();
+
+		/// <summary>Nothing is rendered, so there are no pixels to read: does nothing.</summary>
+		public void ReadPixels(Rect source, int destX, int destY)
+		{
+		}
+
+		/// <summary>No image encoder here: an empty array.</summary>
+		public byte[] EncodeToPNG() => new byte[0];
+	}
+
+	/// <summary>A cubemap of the given size; its faces hold no pixels (all clear).</summary>
+	public sealed class Cubemap : Texture
+	{
+		public Cubemap(int width, TextureFormat format, bool mipChain)
+		{
+			this.width = width;
+			height = width;
+		}
+
+		public Color[] GetPixels(CubemapFace face) => new Color[width * width];
+	}
+
+	public class RenderTexture : Texture
+	{
+		public RenderTexture(int width, int height, int depth)
+			: this(width, height, depth, RenderTextureFormat.Default)
+		{
+		}
+
+		public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
+		{
+			this.width = width;
+			this.height = height;
+		}
+
+		public static RenderTexture active { get; set; }
+
+		public bool isCubemap { get; set; }
+		public bool useMipMap { get; set; }
+
+		public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0, RenderTextureFormat format = RenderTextureFormat.Default) =>
+			new RenderTexture(width, height, depthBuffer, format);
+
+		public static void ReleaseTemporary(RenderTexture temp)
+		{
+		}
+
+		public void Release()
+		{
+		}
+	}
+
+	public sealed class Sprite : Object
+	{
+	}
+}

@@ -1,0 +1,24 @@
+// Engine stand-in: XR (plain: no device; settings kept).
+namespace UnityEngine.XR
+{
+	public static class InputTracking
+	{
+		/// <summary>No headset to recenter: does nothing.</summary>
+		public static void Recenter()
+		{
+		}
+	}
+
+	public static class XRDevice
+	{
+		public static string family => "";
+		public static string model => "";
+	}
+
+	public static class XRSettings
+	{
+		public static bool showDeviceView { get; set; } = true;
+		public static int eyeTextureWidth { get; set; }
+		public static int eyeTextureHeight { get; set; }
+	}
+}

@@ -1,0 +1,62 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>Job 25's base: nodes under a SplineWidget are baked by CachedSpline and read back along the curve.</summary>
+public class SplineTests : GameTest
+{
+	static CachedSpline Bake(params Vector3[] nodes)
+	{
+		var root = new GameObject("spline");
+		var widget = root.AddComponent<SplineWidget>();
+		foreach (var p in nodes)
+		{
+			var node = new GameObject("node");
+			node.AddComponent<SplineNode>();
+			node.transform.parent = root.transform;
+			node.transform.position = p;
+		}
+		var cached = root.AddComponent<CachedSpline>();
+		cached.SegmentLength = 2f;
+		cached.CreateCache(widget);
+		return cached;
+	}
+
+	[Fact]
+	public void StraightNodesBakeIntoEvenPointsAlongTheLine()
+	{
+		var cached = Bake(new Vector3(0, 0, 0), new Vector3(10, 0, 0), new Vector3(20, 0, 0), new Vector3(30, 0, 0));
+
+		Assert.True(cached.IsCreated);
+		var points = cached.Points;
+		Assert.InRange(points.Count, 10, 40);
+		Assert.Equal(0f, points[0].position.x, 2);
+		for (int i = 1; i < points.Count; i++)
+		{
+			Assert.Equal(0f, points[i].position.y, 3);
+			Assert.Equal(0f, points[i].position.z, 3);
+			Assert.True(points[i].position.x > points[i - 1].position.x);
+			if (i < points.Count - 1)
+				Assert.Equal(2f, Vector3.Distance(points[i].position, points[i - 1].position), 1);
+			Assert.Equal(i * cached.Step, points[i].T, 4);
+		}
+		// Halfway in T lies halfway along the line.
+		var mid = cached.GetPointFromCache(0.5f).position;
+		Assert.InRange(mid.x, 13f, 17f);
+	}
+
+	[Fact]
+	public void CurvedNodesKeepTheNormalPerpendicularToTheTangent()
+	{
+		var cached = Bake(new Vector3(0, 0, 0), new Vector3(10, 0, 0), new Vector3(20, 0, 10), new Vector3(20, 0, 20));
+
+		foreach (var p in cached.Points)
+		{
+			if (p.tangent.magnitude < 1e-4f)
+				continue;
+			Assert.Equal(0f, Vector3.Dot(p.tangent.normalized, p.normal.normalized), 2);
+			Assert.Equal(1f, p.normal.magnitude, 2);
+		}
+		var last = cached.Points[cached.Points.Count - 1].position;
+		Assert.True(Vector3.Distance(last, new Vector3(20, 0, 20)) < 2.5f);
+	}
+}
