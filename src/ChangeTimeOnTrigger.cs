@@ -34,9 +34,8 @@ public class ChangeTimeOnTrigger : MonoBehaviour
   {
     if (_switching)
     {
-      // deltaTime itself scales with timeScale, so the change slows as time slows and would never
-      // start from a timeScale of 0.
-      Time.timeScale = Mathf.MoveTowards(Time.timeScale, TimeValue, Time.deltaTime * Speed);
+      // Unscaled time, since deltaTime scales with the timeScale being changed.
+      Time.timeScale = Mathf.MoveTowards(Time.timeScale, TimeValue, Time.unscaledDeltaTime * Speed);
 
       // MoveTowards returns the target exactly, so equality ends the switch.
       if (Time.timeScale == TimeValue)

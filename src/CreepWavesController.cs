@@ -10,6 +10,7 @@ public class CreepWavesController : MonoBehaviour {
     public float Deviations = 3;
     public GameObject[] Creeps;
 
+    public SplineWidget SplineWidget;
     private Spline _spline;
     private float _lastWaveTime;
     private int _counter;
@@ -33,6 +34,7 @@ public class CreepWavesController : MonoBehaviour {
 
     private void Start()
     {
+        if (SplineWidget != null) _spline = SplineWidget.Spline;
         // Without a spline the component removes itself.
         if (_spline == null)
         {

@@ -30,6 +30,6 @@ public class FovChanger : MonoBehaviour
             f = cam.fieldOfView;
         }
 
-        text.text = f.ToString("{0.00}");
+        text.text = f.ToString("0.00");
     }
 }

@@ -23,7 +23,7 @@ public class LevelController : MonoBehaviour
 
   List<EnemyController> _enemies = new List<EnemyController>();
 
-  private Spline _spline;
+  public SplineWidget SplineWidget;
 
   public Text TimerLabel;
 
@@ -50,7 +50,7 @@ public class LevelController : MonoBehaviour
   }
 
 
-  public Spline Spline { get { return _spline; } }
+  public Spline Spline { get { return SplineWidget.Spline; } }
 
   void Update()
   {

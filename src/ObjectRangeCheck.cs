@@ -45,7 +45,7 @@ public class ObjectRangeCheck : MonoBehaviour
 	{
         // The bounds start at zero size, so this gives a cube with a half-extent of |distance|
         // around the center.
-        _bounds.Expand(Mathf.Abs(distance));
+        _bounds.Expand(2 * Mathf.Abs(distance));
         // The object list is taken once at Start, so objects created later are never checked.
         _objects = FindObjectsOfType<GameObject>();
         Debug.LogWarning(" ||| Checking distance of "+ _objects.Length+" objects");

@@ -278,6 +278,7 @@ public class Program : MonoBehaviour
 
         StaticData data;
         LoadStaticData(json, out data);
+        data.Config = cfg;
         data.LoadDataFromScene();
         data.UpdateDataFormat();
 

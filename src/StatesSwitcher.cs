@@ -69,12 +69,12 @@ public class StatesSwitcher : ActiveComponent
 
   void Update()
   {
-    Init();
+    TryToInit();
   }
 
   void Start()
   {
-    Init();
+    TryToInit();
   }
 
 }

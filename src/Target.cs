@@ -70,6 +70,8 @@ public class Target : MonoBehaviour
         }
 
         _ttarget = Scene.GetOrCreate<TriggeredTarget>(collider.gameObject);
+        _ttarget.ActivationDelay = ActivationDelay;
+        _ttarget.ActivationDuration = ActivationDuration;
         _ttarget.ActivationUpdated.AddListener(OnProgressUpdated);
         _ttarget.ActivationStarted.AddListener(TurnOnActivation);
         _ttarget.ActivationInterrupted.AddListener(TurnOffActivation);

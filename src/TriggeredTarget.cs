@@ -78,9 +78,8 @@ public class TriggeredTarget : MonoBehaviour
 
             if (Progress >= 1f)
             {
-                // It is reset before StopActivation, so Interrupted is not raised after
+                // Progress stays at 1 through StopActivation, so Interrupted is not raised after
                 // completion.
-                _holdLength = -1;
                 ActivationCompleted.Invoke(this);
                 StopActivation();
             }

@@ -56,6 +56,12 @@ namespace App.Controllers
 		
 		[SceneBind]
 		AchievementsController _achievement = null;
+		
+		[SceneBind]
+		LogicEvents.LogicEventsManager _logicEvents = null;
+		
+		[SceneBind]
+		PlayerTimeReporter _playerTime = null;
 
 		Dictionary<ScenarioState, StateController> _sceneControllers = new Dictionary<ScenarioState, StateController>();
 		
@@ -81,6 +87,8 @@ namespace App.Controllers
 			_achievement.Init();
 			_soundProxy.Init();
 			_ovrSwitcher.Init();
+			_logicEvents.Init();
+			_playerTime.Init();
 			
 			// The player object survives level loads, so the same rig carries across the start
 			// menu, metagame and racing scenes.

@@ -156,6 +156,11 @@ namespace App.Controllers
 					{
 						yield return StartCoroutine(Wait(currentDialog.Duration));
 					}
+					
+					if (_isInterrupted == true)
+					{
+						break;
+					}
 				}
 				else
 				{

@@ -346,11 +346,9 @@ namespace App.Controllers
 
             projectile.RotationSpeed = sign * angle / GenerationParams.ProjectileAngleDecrease;
 
-            // This reads projectile.Speed before the next line assigns it, so the start offset
-            // uses whatever speed the projectile held beforehand.
+            projectile.Speed = GetSpeed() + GenerationParams.ProjectileSpeedAdd;
             projectile.T = robj.T + 0.1f * projectile.Speed / Pipe.Spline.Length;
             projectile.LifeTime = GenerationParams.ProjectileLifetime;
-            projectile.Speed = GetSpeed() + GenerationParams.ProjectileSpeedAdd;
             projectile.IsSelfDriven = true;
             projectile.PipeRacer = this;
             projectile.StartMoving();

@@ -60,6 +60,9 @@ namespace UnityEngine
 		/// <summary>Folder of the text assets Resources.Load reads; default "Resources" beside the running assembly.</summary>
 		public static string ResourcesPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
 
+		/// <summary>Objects Resources.Load returns by path, before the text assets: a test's stand-ins for prefabs (engine data, not here); cleared by Reset.</summary>
+		public static Dictionary<string, Object> Assets { get; } = new Dictionary<string, Object>();
+
 		internal static string LevelName { get; private set; } = "";
 
 		internal static int LevelIndex { get; private set; }
@@ -148,6 +151,7 @@ namespace UnityEngine
 			Time.Reset(FrameStep);
 			Input.Reset();
 			PlayerPrefs.Reload();
+			Assets.Clear();
 		}
 
 		// ---- registry

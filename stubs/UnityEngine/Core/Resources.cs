@@ -1,4 +1,4 @@
-// Engine stand-in: Resources.Load of text assets from EngineLoop.ResourcesPath; every other asset is absent (null).
+// Engine stand-in: Resources.Load of text assets from EngineLoop.ResourcesPath; every other asset is absent (null) unless a test put it in EngineLoop.Assets.
 using System;
 using System.IO;
 
@@ -15,6 +15,8 @@ namespace UnityEngine
 
 		public static Object Load(string path, Type systemTypeInstance)
 		{
+			if (path != null && EngineLoop.Assets.TryGetValue(path, out var asset) && systemTypeInstance.IsInstanceOfType(asset))
+				return asset;
 			if (path == null || !systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
 				return null;
 			foreach (var ext in _extensions)

@@ -93,6 +93,7 @@ namespace App.Controllers.LogicEvents
 
     public class LogicEventsManager : ActiveComponent
     {
+        [SceneBind]
         private DialogsController _dialogs;
         private List<LogicEvent> _activeEvents = new List<LogicEvent>();
         private ScenarioState _state;
@@ -105,12 +106,14 @@ namespace App.Controllers.LogicEvents
         {
             // Events are collected once at init; LogicEvent objects created later are never
             // checked.
+            SceneBindContainer.BindObjects(this);
             _activeEvents.AddRange(FindObjectsOfType<LogicEvent>());
 
             Log.Debug("GameStateEvents init, {0} events found", _activeEvents.Count);
 
             _model.StateChanged.AddListener(ScenarioStateChanged);
             _model.PlayerTimeChanged.AddListener(TimeChanged);
+            _model.ScoreValueChanged.AddListener(ScoreChanged);
 
             _subscribed = true;
         }
@@ -128,6 +131,7 @@ namespace App.Controllers.LogicEvents
 
         private void ScoreChanged()
         {
+            _score = _model.ScoreValue;
             TryToExecuteEvents();
         }
 

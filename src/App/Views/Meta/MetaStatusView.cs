@@ -67,7 +67,7 @@ namespace App.Views.Meta
 			{
 				Locked = null;
 			}
-			base.OnACEnabled();
+			base.OnACDisabled();
 		}
 
 		/// <summary>

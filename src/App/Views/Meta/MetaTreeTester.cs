@@ -37,12 +37,13 @@ namespace App.Views.Meta
             base.OnInit();
             SceneBindContainer.BindObjects(this);
             var sd = Program.LoadStaticData();
-            InitGeneralComponents(null, null, null, null, sd);
+            InitGeneralComponents(new Model(), null, null, null, sd);
             _metaGen.Init();
             var param = _staticData.TreeParams[ParamsIndex];
             Params = param;
             Log.Debug("starting with params {0}", param.Name);
             Tree = MetaTreeGenerator.Generate();
+            _model.MetaModel.Tree = Tree;
             // Short configurations get a single-node row, and MaxRows is forced to 2 on the loaded
             // params object. Random.Range with ints excludes the upper bound, so the rows below
             // get 2–3 and 4–5 nodes.

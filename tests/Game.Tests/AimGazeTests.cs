@@ -1,0 +1,53 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Job 27: a target held in the aim for its delay and duration becomes activated.
+/// </summary>
+public class AimGazeTests : GameTest
+{
+	static Target CreateTarget()
+	{
+		EngineLoop.CreateMainCamera();
+		var target = new GameObject("target").AddComponent<Target>();
+		EngineLoop.RunFrames(2);
+		return target;
+	}
+
+	static void Aim(Target target)
+	{
+		// What AimWatcher does when its ray hits the target's collider.
+		target.transform.Find("__collider__").GetComponent<AimTrigger>().Activate();
+	}
+
+	[Fact]
+	public void HeldAimActivatesTheTarget()
+	{
+		var target = CreateTarget();
+		var raised = 0;
+		target.OnActivated += t => raised++;
+
+		Aim(target);
+		EngineLoop.RunSeconds(1.5f);
+
+		Assert.True(target.IsActivated);
+		Assert.Equal(1, raised);
+	}
+
+	[Fact]
+	public void TargetsDelayAndDurationTimeTheActivation()
+	{
+		EngineLoop.CreateMainCamera();
+		var target = new GameObject("target").AddComponent<Target>();
+		target.ActivationDelay = 0.5f;
+		target.ActivationDuration = 2f;
+		EngineLoop.RunFrames(2);
+
+		Aim(target);
+		EngineLoop.RunSeconds(2.2f);
+		Assert.False(target.IsActivated);
+
+		EngineLoop.RunSeconds(0.5f);
+		Assert.True(target.IsActivated);
+	}
+}
