@@ -189,6 +189,7 @@ public class GraphController : MonoBehaviour {
 
 	public Node[] GetPath(GraphNode from , GraphNode to){
 		if ( from == null || to == null ) return null ;
+		TryBuildGraph ();
         return GetPath ( from.Node , to.Node );
 	}
 

@@ -468,7 +468,8 @@ namespace App.Controllers
         //
 
         /// <summary>
-        /// Won: the racing to the nucleus is done and left outrun time.
+        /// Won: the racing to the nucleus is done, whatever outrun time is left (MetaGameController
+        /// checks the win before the failure).
         /// </summary>
         public static bool IsGameEnded(Model m)
         {
@@ -478,8 +479,7 @@ namespace App.Controllers
             }
 
             var step = m.GameplaySteps.Peek();
-            return step.RacingParams.IsFinal && step.RacingResult != null && step.RacingResult.WasApplied
-                && !IsGameFailed(m.Resources);
+            return step.RacingParams.IsFinal && step.RacingResult != null && step.RacingResult.WasApplied;
         }
 
         public static bool IsGameFailed(App.Models.Resources r)

@@ -1,0 +1,96 @@
+using System.Collections.Generic;
+using System.Linq;
+using App.Controllers;
+using App.Controllers.Meta;
+using App.Data;
+using App.Views.Meta;
+using Unity.Components.UI;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// Job 19: a node's overtip, its Go button, and the racing step the map state hands on.
+/// </summary>
+public class NodeChoiceTests : GameTest
+{
+	readonly List<StateController> _done = new List<StateController>();
+	int _flights;
+
+	void OnStateDone(StateController s)
+	{
+		_done.Add(s);
+	}
+
+	void OnFlight()
+	{
+		_flights++;
+	}
+
+	/// <summary>The map state's scene (gaps.md §9 rows 7-10 and 18) with the overtip, whose object it returns.</summary>
+	static GameObject BuildMetaScene()
+	{
+		MetaTreeTests.BuildMap();
+		ShopTests.BuildShop();
+		foreach (var side in new[] { "LeftCounter", "RightCounter" })
+			MetaTreeTests.Child(new GameObject(side), "Counter", typeof(Text));
+		var end = new GameObject("GameEndScreen", typeof(EndGameView));
+		MetaTreeTests.Child(MetaTreeTests.Child(end, "Button", typeof(Button)), "ButtonText", typeof(Text));
+		MetaTreeTests.Child(end, "TitleText", typeof(Text));
+		MetaTreeTests.Child(new GameObject("HelmetUI"), "Stars");
+
+		var overtip = new GameObject("OgranelleOvertip", typeof(SphereCanvas), typeof(MetaObjectOvertip));
+		foreach (var text in new[] { "Name", "Virus", "Desc", "ItemLabel", "ItemDesc1", "ItemDesc2" })
+			MetaTreeTests.Child(overtip, text, typeof(Text));
+		MetaTreeTests.Child(overtip, "GoButtonSelect", typeof(Button), typeof(TargetedUI));
+		MetaTreeTests.Child(overtip, "Back", typeof(RectTransform));
+		MetaTreeTests.Child(overtip, "BackSmall", typeof(RectTransform));
+		return overtip;
+	}
+
+	[Fact]
+	public void GoOnTheOvertipOfANextNodePushesItsRacingStepAndEndsTheMapState()
+	{
+		MetaTreeTests.StartGame(Complexity.Medium, out var m, out var vm);
+		var overtip = BuildMetaScene();
+		var meta = new GameObject("state").AddComponent<MetaGameController>();
+		meta.Init();
+		meta.Disable();
+		meta.StateDone.AddListener(OnStateDone);
+		vm.FlightToNewNodeStarted.AddListener(OnFlight);
+		meta.Enable();
+		EngineLoop.RunSeconds(5f);
+		ShopTests.Click(GameObject.Find("ShopScreen"), "Item2/CloseButton");
+		var tree = m.MetaModel.Tree;
+
+		// A node further on shows its overtip without the Go button.
+		var far = tree.Rows[2][0];
+		EngineLoop.Send(vm.Nodes[far].gameObject, "OnMouseDown");
+		Assert.True(overtip.activeSelf);
+		Assert.Equal(far.MetaObject.Data.Name, overtip.transform.Find("Name").GetComponent<Text>().text);
+		Assert.False(overtip.transform.Find("GoButtonSelect").gameObject.activeSelf);
+		Assert.True(overtip.transform.Find("BackSmall").gameObject.activeSelf);
+
+		var next = tree.NextFromRootNodes.Single();
+		EngineLoop.Send(vm.Nodes[next].gameObject, "OnMouseDown");
+		EngineLoop.Frame();
+		Assert.Equal(next.MetaObject.Data.Name, overtip.transform.Find("Name").GetComponent<Text>().text);
+		Assert.True(overtip.transform.Find("GoButtonSelect").gameObject.activeSelf);
+		ShopTests.Click(overtip, "GoButtonSelect");
+		Assert.False(overtip.activeSelf);
+		Assert.Equal(1, _flights);
+		Assert.Empty(m.GameplaySteps);
+
+		// The step comes with the candidate, a second into the flight.
+		EngineLoop.RunSeconds(1.1f);
+		var step = Assert.Single(m.GameplaySteps);
+		Assert.Same(next, m.MetaModel.RootCandidate);
+		Assert.Same(next, step.Node);
+		Assert.Same(tree.RootNode.Next.Single(b => b.Destination == next), step.Branch);
+		Assert.Equal(step.Branch.Data.P1, step.RacingParams.PathComplexity);
+		Assert.Equal(0, step.RacingParams.StepNumber);
+		Assert.False(step.RacingParams.IsFinal);
+		Assert.Equal(new StateController[] { meta }, _done);
+		Assert.DoesNotContain(Logs, l => l.StartsWith("Exception") || l.StartsWith("Error"));
+	}
+}
