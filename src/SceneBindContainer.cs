@@ -55,20 +55,19 @@ public class SceneBindAttribute : Attribute
 	/// <summary>
 	/// The named form. logException: log an error when the path is missing; startActive: find the
 	/// object by path even when inactive, and activate it; weak: no warning when not bound;
-	/// recursive: as forceToGlobalSearch; isOptional: never create, no warning when absent.
+	/// recursive: as forceToGlobalSearch; isOptional: never create, no warning when absent (so it
+	/// folds into createIfNotExist and weak).
 	/// </summary>
 	public SceneBindAttribute(string path = null, bool createIfNotExist = false, bool forceToGlobalSearch = false,
 		bool logException = false, bool startActive = false, bool weak = false, bool recursive = false,
 		bool isOptional = false)
 	{
 		Path = path;
-		CreateIfNotExist = createIfNotExist;
-		ForceToGlobalSearch = forceToGlobalSearch;
+		CreateIfNotExist = createIfNotExist && !isOptional;
+		ForceToGlobalSearch = forceToGlobalSearch || recursive;
 		LogException = logException;
 		StartActive = startActive;
-		Weak = weak;
-		Recursive = recursive;
-		IsOptional = isOptional;
+		Weak = weak || isOptional;
 	}
 	
 	public  string            Path { get; private set; }
@@ -78,8 +77,6 @@ public class SceneBindAttribute : Attribute
 	public  bool              LogException { get; private set; }
 	public  bool              StartActive { get; private set; }
 	public  bool              Weak { get; private set; }
-	public  bool              Recursive { get; private set; }
-	public  bool              IsOptional { get; private set; }
 }
 
 /// <summary>
@@ -135,7 +132,7 @@ public class SceneBindContainer
 				if (!string.IsNullOrEmpty(attribute.Path))
 				{
 					Transform    item;
-					if (bindingBase == null || attribute.ForceToGlobalSearch || attribute.Recursive)
+					if (bindingBase == null || attribute.ForceToGlobalSearch)
 					{
 						item = Scene.GetObject(attribute.Path, typeof(Transform)) as Transform;
 						if (item == null && attribute.StartActive)
@@ -162,7 +159,7 @@ public class SceneBindContainer
 					{
 						go.SetActive(true);
 					}
-					if (attribute.CreateIfNotExist && !attribute.IsOptional)
+					if (attribute.CreateIfNotExist)
 					{
 						obj = Scene.GetOrCreate(go, t);
 					}
@@ -173,7 +170,7 @@ public class SceneBindContainer
 				}
 				else
 				{
-					if (attribute.CreateIfNotExist && !attribute.IsOptional)
+					if (attribute.CreateIfNotExist)
 					{
 						obj = Scene.FindOrCreate(t, bindingBase);
 					}
@@ -189,7 +186,7 @@ public class SceneBindContainer
 				{
 					result.Add(value);
 				}
-				else if (!attribute.Weak && !attribute.IsOptional)
+				else if (!attribute.Weak)
 				{
 					Log.Warning("unable to bind {0} {1}, not found", t.Name, field.Name);
 				}

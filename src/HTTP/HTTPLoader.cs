@@ -52,6 +52,9 @@ namespace HTTP
 
         private void Update()
         {
+            if (_requests.Count == 0)
+                return;
+
             // A callback may start new requests or destroy this object, so the finished ones are taken first.
             var finished = _requests.FindAll(r => r.Task.IsCompleted);
             foreach (var r in finished)

@@ -85,7 +85,7 @@ namespace App.Controllers
 
         public static bool IsFirstLaunchEver(Model m)
         {
-            return m.PersistentModel.LaunchNumber == 1;
+            return m.IsFirstLaunch;
         }
 
         //

@@ -16,7 +16,7 @@ namespace Unity.Components.Logs
 		/// </summary>
 		public static void DebugS(string format, params object[] args)
 		{
-			UnityEngine.Debug.Log(Format(format, args));
+			Debug(format, args);
 		}
 
 		public static void Warning(string format, params object[] args)

@@ -120,12 +120,7 @@ namespace Unity.Components.Scene
 		/// </summary>
 		public static T GetOrCreate<T>(this GameObject go) where T : Component
 		{
-			var c = go.GetComponent<T>();
-			if (c == null)
-			{
-				c = go.AddComponent<T>();
-			}
-			return c;
+			return (T)GetOrCreate(go, typeof(T));
 		}
 
 		/// <summary>
