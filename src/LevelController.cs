@@ -109,6 +109,7 @@ public class LevelController : MonoBehaviour
 
     // Prefabs are used in rotation by index.
     var enemyPrefab = Enemies[_counter % Enemies.Length];
+    _counter++;
     var go = GameObject.Instantiate(enemyPrefab, spawnPos, spawnRot);
     go.transform.parent = Base.transform;
 

@@ -66,7 +66,7 @@ public class OVRSwitcher : ActiveComponent
 
     public static bool IsVRModeEnabled()
     {
-        return true;
+        return LastSwitchedState != VRSwitchState.NoVR;
     }
 
     public static bool IsCardboard()

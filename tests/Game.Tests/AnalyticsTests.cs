@@ -9,8 +9,8 @@ using Unity.Components.Scene;
 using Xunit;
 
 /// <summary>
-/// Job 10: AnalyticsController sends its events through the engine's Analytics, which records nothing
-/// here; what can be seen is that it hears the model's events and the game-result event the game logs.
+/// Job 10: AnalyticsController sends its events through the engine's Analytics, which the stand-in logs:
+/// it hears the model's events and sends the game-result event.
 /// </summary>
 public class AnalyticsTests : GameTest
 {
@@ -26,6 +26,7 @@ public class AnalyticsTests : GameTest
 
 		Logic.SelectComplexity(model, data, Complexity.Hard);
 		Assert.Single(Logs, l => l.Contains("AnalyticsController.OnComplexitySelected failed"));
+		Assert.Contains("Log: analytics: Design:Complexity:Hard value=1", Logs);
 	}
 
 	static GameStep Step(MetaObjectType target, int score, params ItemType[] items)

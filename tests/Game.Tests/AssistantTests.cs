@@ -38,9 +38,10 @@ public class AssistantTests : GameTest
 	}
 
 	[Fact]
-	public void PictureReadyPlaysTheIntroductionThenTheMapHintAsSubtitlesOncePerSession()
+	public void PictureReadyPlaysTheTutorialIntroductionThenTheMapHintAsSubtitlesOncePerSession()
 	{
-		StartAssistant(out var model);
+		var data = StartAssistant(out var model);
+		Logic.SelectComplexity(model, data, Complexity.Easy);
 		model.UpdateState(ScenarioState.MetaStrategy);
 
 		_viewModel.PictureReady.Invoke();

@@ -3,7 +3,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 33: enemy and creep prototypes fly around the spline of their track.
+/// Job 33: enemy and creep prototypes fly around the spline of their track; enemies of a LevelController
+/// split along it over time and fall to bullets.
 /// </summary>
 public class EnemyCreepTests : GameTest
 {
@@ -17,6 +18,12 @@ public class EnemyCreepTests : GameTest
 			point.position = new Vector3(0, 0, 10 * i);
 		}
 		return track.AddComponent<SplineWidget>();
+	}
+
+	static Collision Hit(string otherName)
+	{
+		var other = new GameObject(otherName).AddComponent<SphereCollider>();
+		return new Collision { contacts = new[] { new ContactPoint(Vector3.zero, Vector3.up, other) } };
 	}
 
 	[Fact]
@@ -37,17 +44,36 @@ public class EnemyCreepTests : GameTest
 	}
 
 	[Fact]
-	public void LevelSpawnsAnEnemyOnTheRingAroundItsSpline()
+	public void EnemiesTakeThePrefabsInTurnSplitAheadOfThemselvesAndABulletRemovesOne()
 	{
 		var level = new GameObject("level").AddComponent<LevelController>();
 		level.SplineWidget = CreateTrack();
-		level.Enemies = new[] { new GameObject("enemy") };
+		level.Enemies = new[] { new GameObject("enemy"), new GameObject("other") };
 		level.SpawnTimeout = 0;
-
 		EngineLoop.RunFrames(1);
+		var first = level.Base.GetComponentsInChildren<EnemyController>().Single();
+		Assert.StartsWith("enemy", first.name);
+		var center = level.Spline.GetPositionAt(first.T);
+		Assert.Equal(level.ActiveZoneRadius, Vector3.Distance(center, first.transform.position), 3);
 
-		var enemy = level.Base.GetComponentsInChildren<EnemyController>().Single();
-		var center = level.Spline.GetPositionAt(enemy.T);
-		Assert.Equal(level.ActiveZoneRadius, Vector3.Distance(center, enemy.transform.position), 3);
+		EngineLoop.RunSeconds(first.SplitTimeout + 0.1f);
+		var enemies = level.Base.GetComponentsInChildren<EnemyController>();
+		Assert.Equal(2, enemies.Length);
+		var child = enemies.Single(e => e != first);
+		Assert.StartsWith("other", child.name);
+		Assert.Same(first, child.Parent);
+		Assert.Equal(first.T + level.SplitDistance, child.T, 4);
+
+		// Only a bullet removes the enemy, and the bullet goes with it.
+		var rock = Hit("rock");
+		EngineLoop.Send(child.gameObject, "OnCollisionEnter", rock);
+		EngineLoop.RunFrames(1);
+		Assert.True(child != null);
+		var bullet = Hit("Bullet 3");
+		EngineLoop.Send(child.gameObject, "OnCollisionEnter", bullet);
+		EngineLoop.RunFrames(1);
+		Assert.True(child == null);
+		Assert.True(bullet.contacts[0].otherCollider == null);
+		Assert.Same(first, level.Base.GetComponentsInChildren<EnemyController>().Single());
 	}
 }

@@ -1,5 +1,6 @@
 using App.Controllers;
 using App.Data;
+using App.Models;
 using App.Views;
 using Unity.Components.Scene;
 using UnityEngine;
@@ -15,17 +16,22 @@ public class HudTests : GameTest
 	[Fact]
 	public void CountersFollowTheResourcesAndHideThemInTheTutorial()
 	{
-		var data = ComplexEffectsTests.StartGame(out var model, out _);
+		var data = ComplexEffectsTests.StartGame(out var model, out var viewModel);
 		ComplexEffectsTests.Put<Text>("CameraUI/Subtitles");
 		var left = ComplexEffectsTests.Put<Text>("LeftCounter/Counter");
 		var right = ComplexEffectsTests.Put<Text>("RightCounter/Counter");
 		Scene.FindOrCreate<Assistant>().Init();
 		var counters = Scene.FindOrCreate<ResourcesView>();
 		counters.Init();
+		// Off the tutorial, the map's introduction leaves both counters shown.
+		Logic.SelectComplexity(model, data, Complexity.Medium);
+		model.UpdateState(ScenarioState.MetaStrategy);
+		viewModel.PictureReady.Invoke();
+		EngineLoop.RunSeconds(3);
 
 		model.Resources.Add(3.2f, 12.37f, "test");
 		// Time is cut to one decimal, points are rounded up.
-		Assert.Equal("12.3", left.text);
+		Assert.Equal("62.3", left.text);
 		Assert.Equal("4", right.text);
 
 		counters.Disable();

@@ -51,7 +51,7 @@ public class InputTests : GameTest
 		// The gamepad skip buttons act the same way, without a click.
 		EngineLoop.PressKey(KeyCode.JoystickButton1);
 		Assert.Equal(0, Frame(vm, false));
-		vm.AssistantEvent.Invoke(AssistantEvent.Introduction);
+		vm.AssistantEvent.Invoke(AssistantEvent.MetagameStart);
 		EngineLoop.Frame();
 		Assert.False(vm.IsTransitionAllowed);
 		EngineLoop.PressKey(KeyCode.JoystickButton17);

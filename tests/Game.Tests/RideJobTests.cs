@@ -32,6 +32,8 @@ public class RideJobTests : GameTest
 		var set = _model.ComplexitySet;
 		var pipe = RacingScene.CreatePipe(31);
 		_racer = RacingScene.CreateRacer();
+		// The inspector's steering curve: full impact at the max roll.
+		_racer.ViewControlImpact = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1));
 		_container = RacingScene.Add<RacingGenerator>("generator").Generate(set.RacingParams, dyn, set.RacingObjectDistribution, pipe);
 		_model.Resources.Time = outrun;
 		_result = new RacingResult { Resources = _model.Resources, StartOutrunTime = outrun };
@@ -77,6 +79,13 @@ public class RideJobTests : GameTest
 		EngineLoop.RunSeconds(0.5f);
 		Input.SetAxis("Horizontal", 0);
 		Assert.True(_racer.Angle > 5);
+		// A head roll past the min angle steers the other way.
+		var angle = _racer.Angle;
+		var head = GameObject.Find("CenterEyeAnchor").transform;
+		head.localRotation = Quaternion.Euler(0, 0, 40);
+		EngineLoop.RunSeconds(0.5f);
+		head.localRotation = Quaternion.identity;
+		Assert.True(_racer.Angle < angle - 1);
 		var axis = _racer.Pipe.Spline.GetPointFromCache(_racer.T).position;
 		Assert.Equal(_racer.Radius, Vector3.Distance(axis, _racer.transform.position), 2);
 

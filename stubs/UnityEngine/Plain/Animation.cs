@@ -77,11 +77,51 @@ namespace UnityEngine
 	{
 	}
 
-	/// <summary>A curve set in the inspector (engine data, not here): it evaluates to 0.</summary>
+	public struct Keyframe
+	{
+		public Keyframe(float time, float value)
+		{
+			this.time = time;
+			this.value = value;
+		}
+
+		public float time { get; set; }
+		public float value { get; set; }
+	}
+
+	/// <summary>A curve through its keys, linear between them and flat outside (0 without keys).</summary>
 	[Serializable]
 	public class AnimationCurve
 	{
-		public float Evaluate(float time) => 0f;
+		private readonly Keyframe[] _keys;
+
+		public AnimationCurve()
+			: this(new Keyframe[0])
+		{
+		}
+
+		public AnimationCurve(params Keyframe[] keys)
+		{
+			_keys = keys ?? new Keyframe[0];
+		}
+
+		public float Evaluate(float time)
+		{
+			if (_keys.Length == 0)
+				return 0f;
+			if (time <= _keys[0].time)
+				return _keys[0].value;
+			for (int i = 1; i < _keys.Length; i++)
+			{
+				if (time <= _keys[i].time)
+				{
+					var a = _keys[i - 1];
+					var b = _keys[i];
+					return Mathf.Lerp(a.value, b.value, (time - a.time) / (b.time - a.time));
+				}
+			}
+			return _keys[_keys.Length - 1].value;
+		}
 	}
 
 	/// <summary>A particle system; nothing is emitted.</summary>

@@ -1,12 +1,14 @@
-// Engine stand-in: analytics (plain: nothing recorded or sent).
+// Engine stand-in: analytics (plain: each event is logged in one line, nothing is sent).
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine.Analytics
 {
-	public enum AnalyticsResult { Ok = 0, NotInitialized = 1, AnalyticsDisabled = 2, TooManyItems = 3, SizeLimitReached = 4, TooManyRequests = 5, InvalidData = 6, UnsupportedPlatform = 7 }
-
 	public static class Analytics
 	{
-		public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData) => AnalyticsResult.Ok;
+		public static void CustomEvent(string customEventName, IDictionary<string, object> eventData)
+		{
+			Debug.Log("analytics: " + customEventName + " " + string.Join(", ", eventData.Select(p => p.Key + "=" + p.Value)));
+		}
 	}
 }
