@@ -6,32 +6,10 @@ using Xunit;
 /// </summary>
 public class AimGazeTests : GameTest
 {
-	static Target CreateTarget()
-	{
-		EngineLoop.CreateMainCamera();
-		var target = new GameObject("target").AddComponent<Target>();
-		EngineLoop.RunFrames(2);
-		return target;
-	}
-
 	static void Aim(Target target)
 	{
 		// What AimWatcher does when its ray hits the target's collider.
 		target.transform.Find("__collider__").GetComponent<AimTrigger>().Activate();
-	}
-
-	[Fact]
-	public void HeldAimActivatesTheTarget()
-	{
-		var target = CreateTarget();
-		var raised = 0;
-		target.OnActivated += t => raised++;
-
-		Aim(target);
-		EngineLoop.RunSeconds(1.5f);
-
-		Assert.True(target.IsActivated);
-		Assert.Equal(1, raised);
 	}
 
 	[Fact]

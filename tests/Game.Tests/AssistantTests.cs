@@ -31,7 +31,7 @@ public class AssistantTests : GameTest
 	StaticData StartAssistant(out Model model)
 	{
 		var data = ComplexEffectsTests.StartGame(out model, out _viewModel);
-		_subtitles = ComplexEffectsTests.Put<Text>("CameraUI/Subtitles");
+		_subtitles = BootScene.Put<Text>("CameraUI/Subtitles");
 		Scene.FindOrCreate<Assistant>().Init();
 		_viewModel.DialogChanged.AddListener(OnDialogChanged);
 		return data;
@@ -115,7 +115,7 @@ public class AssistantTests : GameTest
 	}
 
 	[Fact]
-	public void DialogRunsFollowTheListOrderOrPickOneAndNeverPlayWhenDialogsAreOff()
+	public void DialogRunsFollowTheListOrderOrPickOneStopAtAnInterruptAndNeverPlayWhenDialogsAreOff()
 	{
 		var data = new StaticData();
 		foreach (var id in new[] { "A", "B", "C" })
@@ -144,6 +144,14 @@ public class AssistantTests : GameTest
 		Play("A", "C", DialogSequenceType.PlayRandomOne);
 		Assert.Equal(2, _shown.Count);
 		Assert.Contains(_shown[0], new[] { "A", "B", "C" });
+		_shown.Clear();
+		// An interrupt ends the run without showing the remaining lines.
+		dialogs.StartCoroutine(dialogs.PlayFromToDialogs("A", "C"));
+		EngineLoop.RunSeconds(0.3f);
+		dialogs.TryToInterrupt();
+		EngineLoop.RunSeconds(0.5f);
+		Assert.Equal(new[] { "A", null }, _shown);
+		Assert.False(dialogs.IsPlaying);
 		_shown.Clear();
 		model.DialogsIsOn = false;
 		Play("A", "C", DialogSequenceType.PlayFull);

@@ -13,7 +13,8 @@ using UnityEngine.UI;
 /// holding the UI the services and the three state controllers find at init (pause menu, difficulty
 /// screen, end screens, shop, counters, countdown, carousel). Under the rig, which Controller makes
 /// persistent, the UI outlives level loads as headset UI does. Art (cut scenes, map prefabs, pipes) is
-/// not here, so the intro, the map and the racing stop where they need it.
+/// not here, so the intro, the map and the racing stop where they need it. Its Put builds scene objects by path
+/// for the other tests too.
 /// </summary>
 public static class BootScene
 {
@@ -70,80 +71,82 @@ public static class BootScene
 		return Player.transform.Find(path).GetComponent<T>();
 	}
 
+	/// <summary>The object at the path (missing parts created, the first at the root) and its T, added when missing.</summary>
+	public static T Put<T>(string path) where T : Component
+	{
+		Transform t = null;
+		foreach (var name in path.Split('/'))
+		{
+			var next = t != null ? t.Find(name) : GameObject.Find("/" + name)?.transform;
+			if (next == null)
+			{
+				next = new GameObject(name).transform;
+				next.parent = t;
+			}
+			t = next;
+		}
+		var c = t.GetComponent<T>();
+		return c != null ? c : t.gameObject.AddComponent<T>();
+	}
+
 	static Program Build()
 	{
 		Player = new GameObject("Player");
-		Add("PauseMenu", typeof(PauseMenuView));
+		Put<PauseMenuView>("Player/PauseMenu");
 		foreach (var button in new[] { "CloseButton", "ResumeButton", "ExitGameButton", "ExitAppButton" })
-			Add("PauseMenu/" + button, typeof(Button));
-		Add("PauseMenu/ViewControlToggle", typeof(Image), typeof(Button));
-		Add("PauseMenu/ViewControlToggle/ToggleOn", typeof(Image));
-		Add("PauseMenu/ViewControlToggle/ButtonText", typeof(Text));
-		Add("DifficultyScreen", typeof(StartMenuView));
+			Put<Button>("Player/PauseMenu/" + button);
+		Put<Image>("Player/PauseMenu/ViewControlToggle");
+		Put<Button>("Player/PauseMenu/ViewControlToggle");
+		Put<Image>("Player/PauseMenu/ViewControlToggle/ToggleOn");
+		Put<Text>("Player/PauseMenu/ViewControlToggle/ButtonText");
+		Put<StartMenuView>("Player/DifficultyScreen");
 		foreach (var level in new[] { "Easy", "Normal", "Hard", "Expert" })
 		{
-			Add("DifficultyScreen/" + level + "Text", typeof(Text));
-			Add("DifficultyScreen/" + level + "Button", typeof(Button));
+			Put<Text>("Player/DifficultyScreen/" + level + "Text");
+			Put<Button>("Player/DifficultyScreen/" + level + "Button");
 			for (int i = 1; i <= 3; i++)
-				Add("DifficultyScreen/" + level + "Stars/StarLight" + i);
+				Put<Transform>("Player/DifficultyScreen/" + level + "Stars/StarLight" + i);
 		}
-		Add("ImportantMessage", typeof(Text));
-		Add("ScreenUI/PauseButton", typeof(Button));
-		Add("CameraUI/Aim", typeof(Image));
-		Add("CameraUI/RadialProgress", typeof(Image));
-		Add("CameraUI", typeof(Canvas));
-		Add("HelmetUI", typeof(Canvas));
-		Add("GameEndScreen", typeof(EndGameView));
-		Add("GameEndScreen/TitleText", typeof(Text));
-		Add("GameEndScreen/Button/ButtonText", typeof(Text));
+		Put<Text>("Player/ImportantMessage");
+		Put<Button>("Player/ScreenUI/PauseButton");
+		Put<Image>("Player/CameraUI/Aim");
+		Put<Image>("Player/CameraUI/RadialProgress");
+		Put<Canvas>("Player/CameraUI");
+		Put<Canvas>("Player/HelmetUI");
+		Put<EndGameView>("Player/GameEndScreen");
+		Put<Text>("Player/GameEndScreen/TitleText");
+		Put<Text>("Player/GameEndScreen/Button/ButtonText");
 		// Each end screen finds a "HelmetUI/Stars"; the first goes inactive with its screen.
 		foreach (var stars in new[] { "HelmetUI/Stars", "RacingEndScreen/HelmetUI/Stars" })
 			for (int i = 1; i <= 3; i++)
-				Add(stars + "/StarLight" + i);
-		Add("MetaTree", typeof(MetaTreeView));
+				Put<Transform>("Player/" + stars + "/StarLight" + i);
+		Put<MetaTreeView>("Player/MetaTree");
 		foreach (var item in new[] { "ShopScreen/Item1", "ShopScreen/Item2" })
 		{
-			Add(item, typeof(RectTransform));
+			Put<RectTransform>("Player/" + item);
 			foreach (var text in new[] { "Name", "DescGame", "DescFiction", "PriceCounter" })
-				Add(item + "/" + text, typeof(Text));
-			Add(item + "/PriceIcon1", typeof(Image));
-			Add(item + "/PriceIcon2", typeof(Image));
-			Add(item + "/BuyButtonSelect");
+				Put<Text>("Player/" + item + "/" + text);
+			Put<Image>("Player/" + item + "/PriceIcon1");
+			Put<Image>("Player/" + item + "/PriceIcon2");
+			Put<Transform>("Player/" + item + "/BuyButtonSelect");
 		}
-		Add("ShopScreen/Item2/CloseButton");
-		Add("BottomButton/Button/Name", typeof(Text));
-		Add("BottomButton/Button", typeof(BoxCollider));
-		Add("LeftCounter/Counter", typeof(Text));
-		Add("RightCounter/Counter", typeof(Text));
-		Add("RacingEndScreen", typeof(RacingEndScreenView));
-		Add("CountDown", typeof(RacingCountdownView));
+		Put<Transform>("Player/ShopScreen/Item2/CloseButton");
+		Put<Text>("Player/BottomButton/Button/Name");
+		Put<BoxCollider>("Player/BottomButton/Button");
+		Put<Text>("Player/LeftCounter/Counter");
+		Put<Text>("Player/RightCounter/Counter");
+		Put<RacingEndScreenView>("Player/RacingEndScreen");
+		Put<RacingCountdownView>("Player/CountDown");
 		foreach (var image in new[] { "ImageFX1", "ImageFX2", "Image1", "Image2", "Image3", "ImageGo" })
-			Add("CountDown/" + image, typeof(Image));
-		Add("MultiSliderRacing", typeof(MultiSlider));
-		Add("Carousel", typeof(Animator), typeof(CarouselView));
+			Put<Image>("Player/CountDown/" + image);
+		Put<MultiSlider>("Player/MultiSliderRacing");
+		Put<Animator>("Player/Carousel");
+		Put<CarouselView>("Player/Carousel");
 		foreach (var image in new[] { "Image0", "Image1", "TextBack" })
-			Add("Carousel/" + image, typeof(Image));
-		Add("Carousel/Text", typeof(Text));
-		Add("Carousel/StartButton", typeof(Button));
-		Add("Carousel/StartButton/StartText", typeof(Text));
+			Put<Image>("Player/Carousel/" + image);
+		Put<Text>("Player/Carousel/Text");
+		Put<Button>("Player/Carousel/StartButton");
+		Put<Text>("Player/Carousel/StartButton/StartText");
 		return new GameObject("Program").AddComponent<Program>();
-	}
-
-	static GameObject Add(string path, params Type[] components)
-	{
-		var t = Player.transform;
-		foreach (var name in path.Split('/'))
-		{
-			var child = t.Find(name);
-			if (child == null)
-			{
-				child = new GameObject(name).transform;
-				child.parent = t;
-			}
-			t = child;
-		}
-		foreach (var c in components)
-			t.gameObject.AddComponent(c);
-		return t.gameObject;
 	}
 }

@@ -9,7 +9,7 @@ using Xunit;
 
 /// <summary>
 /// Job 15: the View's ComplexEffectsView plays how-tos and comics on the scene's "Carousel" (CarouselView,
-/// CarouselPlayer), each effect type once. Also holds the scene helpers the other test classes of this
+/// CarouselPlayer), each effect type once. Also holds the shared start the other test classes of this
 /// group use. The cut scenes need their prefabs under Resources ("CutScenes/..."), engine data that is
 /// not here, so they are not played.
 /// </summary>
@@ -18,24 +18,6 @@ public class ComplexEffectsTests : GameTest
 	readonly List<string> _drawn = new List<string>();
 	int _howToDone;
 	int _outroDone;
-
-	/// <summary>The object at the path (missing parts created, the first at the root) and its T, added when missing.</summary>
-	public static T Put<T>(string path) where T : Component
-	{
-		Transform t = null;
-		foreach (var name in path.Split('/'))
-		{
-			var next = t != null ? t.Find(name) : GameObject.Find("/" + name)?.transform;
-			if (next == null)
-			{
-				next = new GameObject(name).transform;
-				next.parent = t;
-			}
-			t = next;
-		}
-		var c = t.GetComponent<T>();
-		return c != null ? c : t.gameObject.AddComponent<T>();
-	}
 
 	/// <summary>The shared parts as Program sets them (static data from data.json), without a view.</summary>
 	public static StaticData StartGame(out Model model, out ViewModel viewModel)
@@ -52,14 +34,14 @@ public class ComplexEffectsTests : GameTest
 	/// <summary>The canvases and the "Carousel" the View binds (gaps.md §9 rows 13-14); returns the carousel.</summary>
 	static GameObject BuildViewScene()
 	{
-		Put<Canvas>("CameraUI");
-		Put<Canvas>("HelmetUI");
-		Put<Image>("Carousel/Image0");
-		Put<Image>("Carousel/Image1");
-		Put<Image>("Carousel/TextBack");
-		Put<Text>("Carousel/Text");
-		Put<Button>("Carousel/StartButton");
-		Put<Text>("Carousel/StartButton/StartText");
+		BootScene.Put<Canvas>("CameraUI");
+		BootScene.Put<Canvas>("HelmetUI");
+		BootScene.Put<Image>("Carousel/Image0");
+		BootScene.Put<Image>("Carousel/Image1");
+		BootScene.Put<Image>("Carousel/TextBack");
+		BootScene.Put<Text>("Carousel/Text");
+		BootScene.Put<Button>("Carousel/StartButton");
+		BootScene.Put<Text>("Carousel/StartButton/StartText");
 		return GameObject.Find("Carousel");
 	}
 

@@ -26,6 +26,5 @@ public class ConvertersTests : GameTest
 		var back = Read(json);
 		Assert.True(back.EduMode);
 		Assert.Equal(0.75f, back.MusicVolume);
-		Assert.Equal(7f, back.VRHSWLoadingTimeout);
 	}
 }

@@ -35,7 +35,10 @@ public class DebugToolsTests : GameTest
 		EngineLoop.RunFrames(3);
 
 		Assert.DoesNotContain(Logs, IsError);
-		Assert.True(tester.Tree.Rows.Count >= 2);
+		// The first params (MaxRows 5) add a row of 2-3 and one of 4-5 nodes to the generated two.
+		Assert.Equal(4, tester.Tree.Rows.Count);
+		Assert.InRange(tester.Tree.Rows[2].Count, 2, 3);
+		Assert.InRange(tester.Tree.Rows[3].Count, 4, 5);
 		Assert.All(tester.Tree.Rows.SelectMany(r => r), n => Assert.NotNull(n.MetaObject));
 	}
 
@@ -47,10 +50,14 @@ public class DebugToolsTests : GameTest
 		EngineLoop.RunFrames(2);
 		ActiveComponent.Model.MetaModel.Tree = MetaTreeGenerator.Generate();
 		ActiveComponent.Model.UpdateState(ScenarioState.MetaStrategy);
+		var assistant = Object.FindObjectOfType<Assistant>();
+		Assert.False(assistant.IsWorking);
 
 		Shared.ViewModel.NewRootDrawed.Invoke();
 		EngineLoop.RunFrames(2);
 
+		// The new root asks the assistant for its racing hint.
+		Assert.True(assistant.IsWorking);
 		Assert.DoesNotContain(Logs, IsError);
 	}
 }

@@ -28,9 +28,10 @@ public class GraphTests : GameTest
 		traveller.From = start;
 		traveller.To = end;
 		traveller.Speed = 10;
+		traveller.transform.position = new Vector3(5, 5, 5);
 
 		traveller.StartMoving();
-		Assert.Equal(Vector3.zero, traveller.transform.position);
+		Assert.Equal(start.transform.position, traveller.transform.position);
 		var visited = Enumerable.Range(0, 6).Select(_ =>
 		{
 			traveller.Move(0.5f);
@@ -44,7 +45,7 @@ public class GraphTests : GameTest
 		Assert.Contains(new Vector3(10, 0, 0), visited);
 		Assert.Equal(new Vector3(20, 0, 0), visited[4]);
 		// Past the last node the traveller is back at the first.
-		Assert.Equal(Vector3.zero, visited[5]);
+		Assert.Equal(start.transform.position, visited[5]);
 	}
 
 	[Fact]

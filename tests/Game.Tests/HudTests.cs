@@ -17,9 +17,9 @@ public class HudTests : GameTest
 	public void CountersFollowTheResourcesAndHideThemInTheTutorial()
 	{
 		var data = ComplexEffectsTests.StartGame(out var model, out var viewModel);
-		ComplexEffectsTests.Put<Text>("CameraUI/Subtitles");
-		var left = ComplexEffectsTests.Put<Text>("LeftCounter/Counter");
-		var right = ComplexEffectsTests.Put<Text>("RightCounter/Counter");
+		BootScene.Put<Text>("CameraUI/Subtitles");
+		var left = BootScene.Put<Text>("LeftCounter/Counter");
+		var right = BootScene.Put<Text>("RightCounter/Counter");
 		Scene.FindOrCreate<Assistant>().Init();
 		var counters = Scene.FindOrCreate<ResourcesView>();
 		counters.Init();
@@ -54,9 +54,9 @@ public class HudTests : GameTest
 		ComplexEffectsTests.StartGame(out _, out _);
 		var lights = new GameObject[3];
 		for (int i = 0; i < 3; i++)
-			lights[i] = ComplexEffectsTests.Put<Transform>("Stars/StarLight" + (i + 1)).gameObject;
-		ComplexEffectsTests.Put<ParticleSystem>("Stars/Particles");
-		var stars = ComplexEffectsTests.Put<StarsView>("Stars");
+			lights[i] = BootScene.Put<Transform>("Stars/StarLight" + (i + 1)).gameObject;
+		BootScene.Put<ParticleSystem>("Stars/Particles");
+		var stars = BootScene.Put<StarsView>("Stars");
 		stars.Init();
 		stars.ShowStars(0);
 
@@ -78,10 +78,10 @@ public class HudTests : GameTest
 	public void SliderKeepsTheSecondValueWithinTheFirstAndHidesItAtZero()
 	{
 		ComplexEffectsTests.StartGame(out _, out _);
-		var slider = ComplexEffectsTests.Put<MultiSlider>("MultiSliderRacing");
-		slider.Slider = ComplexEffectsTests.Put<Slider>("MultiSliderRacing/Slider");
-		slider.Handle2 = ComplexEffectsTests.Put<Image>("MultiSliderRacing/Handle2");
-		slider.Fill2 = ComplexEffectsTests.Put<Image>("MultiSliderRacing/Fill2");
+		var slider = BootScene.Put<MultiSlider>("MultiSliderRacing");
+		slider.Slider = BootScene.Put<Slider>("MultiSliderRacing/Slider");
+		slider.Handle2 = BootScene.Put<Image>("MultiSliderRacing/Handle2");
+		slider.Fill2 = BootScene.Put<Image>("MultiSliderRacing/Fill2");
 		slider.Init();
 
 		slider.Redraw(0.4f, 0.7f);
@@ -104,7 +104,7 @@ public class HudTests : GameTest
 	public void LoadingBarFillsInItsTimeStartsOverAndEmptiesOnStop()
 	{
 		ComplexEffectsTests.StartGame(out _, out _);
-		var radial = ComplexEffectsTests.Put<Image>("CameraUI/RadialProgress");
+		var radial = BootScene.Put<Image>("CameraUI/RadialProgress");
 		var bar = new GameObject("loading").AddComponent<LoadingBarView>();
 		bar.Init();
 

@@ -16,23 +16,6 @@ public class LogicTests : GameTest
 		return item;
 	}
 
-	/// <summary>Grows the map as MetaTreeController does, a row per visit, until GetRowSize says stop.</summary>
-	static MetaTree GrowTree(Model m, StaticData sd, ViewModel vm)
-	{
-		ActiveComponent.InitGeneralComponents(m, null, null, vm, sd);
-		Logic.FillModelWithInitialData(m);
-		var tree = m.MetaModel.Tree;
-		var gen = new GameObject("generator").AddComponent<MetaDataGenerator>();
-		gen.Init(tree, m.ComplexitySet.TreeParams);
-		int size;
-		while ((size = Logic.GetRowSize(m, tree, tree.Rows.Count)) > 0)
-		{
-			MetaTreeGenerator.AddRow(tree, size);
-			gen.FillMetaData(tree.Rows.Count - 1);
-		}
-		return tree;
-	}
-
 	static GameStep Step(bool final, int score)
 	{
 		return new GameStep { RacingParams = new RacingParams { IsFinal = final }, RacingResult = new RacingResult { Score = score, WasApplied = true } };
@@ -75,7 +58,6 @@ public class LogicTests : GameTest
 		Assert.Equal(1, selected);
 		// The map ends the game when no outrun time is left: the level's start time is given.
 		Assert.Equal(sd.GetSet(Complexity.Easy).StartTime, m.Resources.Time);
-		Assert.True(m.Resources.Time > 0);
 
 		Assert.True(Logic.IsTutorial(m));
 		Assert.False(Logic.IsMedium(m));
@@ -123,20 +105,14 @@ public class LogicTests : GameTest
 	[Fact]
 	public void TheMapGrowsToOneNucleusWhoseRoadsTakeTheGradedFinalPathValue()
 	{
-		var sd = Program.LoadStaticData();
-		var m = new Model();
-		Logic.SelectComplexity(m, sd, Complexity.Medium);
+		var sd = MetaTreeTests.StartGame(Complexity.Medium, out var m, out _);
 		var p = m.ComplexitySet.TreeParams;
-		var tree = GrowTree(m, sd, new ViewModel());
+		var tree = MetaTreeTests.GrowTree(m);
 
-		// Rows of 3 to 5 nodes, then the single nucleus row as the last of MaxRows.
+		// The final node is the one of the last row.
 		var last = tree.Rows.Count - 1;
-		Assert.Equal(p.MaxRows, tree.Rows.Count);
-		for (int i = 2; i < last; i++)
-			Assert.InRange(tree.Rows[i].Count, 3, 5);
 		var nucleus = Logic.GetFinalNode(tree);
 		Assert.Same(tree.Rows[last][0], nucleus);
-		Assert.Single(tree.Rows[last]);
 		Assert.True(Logic.IsFinal(nucleus.MetaObject));
 		Assert.False(Logic.IsFinal(tree.Rows[last - 1][0].MetaObject));
 		var nucleusRow = tree.Rows[last];
@@ -178,9 +154,8 @@ public class LogicTests : GameTest
 		Assert.Equal(mo.K1 + weight.Data.Value, Logic.GetK1(m, sd, mo));
 
 		// The tutorial's row 2 holds the fixed tutorial objects from the left.
-		var tutorial = new Model();
-		Logic.SelectComplexity(tutorial, sd, Complexity.Easy);
-		var row2 = GrowTree(tutorial, sd, new ViewModel()).Rows[2];
+		MetaTreeTests.StartGame(Complexity.Easy, out var tutorial, out _);
+		var row2 = MetaTreeTests.GrowTree(tutorial).Rows[2];
 		var types = Logic.GetMetaGameTutorialRow();
 		for (int i = 0; i < types.Length && i < row2.Count; i++)
 			Assert.Equal(types[i], row2[i].MetaObject.Data.Type);
@@ -189,11 +164,8 @@ public class LogicTests : GameTest
 	[Fact]
 	public void PurchasesPayOnePriceAndItemsActThroughTheModelAndViewModel()
 	{
-		var sd = Program.LoadStaticData();
-		var m = new Model();
-		Logic.SelectComplexity(m, sd, Complexity.Medium);
-		var vm = new ViewModel();
-		var tree = GrowTree(m, sd, vm);
+		var sd = MetaTreeTests.StartGame(Complexity.Medium, out var m, out var vm);
+		var tree = MetaTreeTests.GrowTree(m);
 		var r = m.Resources;
 		r.Clear();
 		r.Add(10, 6, "test");

@@ -27,23 +27,15 @@ public class MetaMapDrawTests : GameTest
 		_drawn++;
 	}
 
-	static GameObject Child(GameObject parent, string path, params System.Type[] components)
-	{
-		var names = path.Split('/');
-		for (int i = 0; i < names.Length - 1; i++)
-			parent = MetaTreeTests.Child(parent, names[i]);
-		return MetaTreeTests.Child(parent, names[names.Length - 1], components);
-	}
-
 	/// <summary>The status track of gaps.md §9 row 8: a marker between Point0 and Point1.</summary>
 	static MetaStatusView BuildStatus()
 	{
 		var root = new GameObject("MetaStatus");
-		Child(root, "Status", typeof(Text));
-		Child(root, "Point0", typeof(RectTransform));
-		Child(root, "Point1", typeof(RectTransform)).GetComponent<RectTransform>().anchoredPosition3D = new Vector3(600, 0, 0);
+		BootScene.Put<Text>("MetaStatus/Status");
+		BootScene.Put<RectTransform>("MetaStatus/Point0");
+		BootScene.Put<RectTransform>("MetaStatus/Point1").anchoredPosition3D = new Vector3(600, 0, 0);
 		foreach (var path in new[] { "Owned/OwnedItem", "CurrentItem", "Pendings/PendingItem", "Viruses/Virus" })
-			Child(root, path, typeof(Image));
+			BootScene.Put<Image>("MetaStatus/" + path);
 		return root.AddComponent<MetaStatusView>();
 	}
 

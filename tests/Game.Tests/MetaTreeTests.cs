@@ -31,16 +31,9 @@ public class MetaTreeTests : GameTest
 		return sd;
 	}
 
-	internal static GameObject Child(GameObject parent, string name, params Type[] components)
-	{
-		var go = new GameObject(name, components);
-		go.transform.parent = parent.transform;
-		return go;
-	}
-
 	static GameObject Prefab(GameObject holder, string path)
 	{
-		var go = Child(holder, path.Substring(path.IndexOf('/') + 1));
+		var go = RacingScene.Add<Transform>(path.Substring(path.IndexOf('/') + 1), holder.transform).gameObject;
 		EngineLoop.Assets[path] = go;
 		return go;
 	}
@@ -55,7 +48,7 @@ public class MetaTreeTests : GameTest
 		prefabs.SetActive(false);
 		var dome = Prefab(prefabs, "MetaGame/dome");
 		foreach (var part in new[] { "normal", "disabled", "active", "dots" })
-			Child(dome, part, typeof(MeshRenderer));
+			RacingScene.Add<MeshRenderer>(part, dome.transform);
 		Prefab(prefabs, "MetaGame/fog").AddComponent<Animator>();
 		Prefab(prefabs, "MetaGame/line").AddComponent<ScaledLineOr>().gameObject.AddComponent<MeshRenderer>();
 		Prefab(prefabs, "MetaGame/metaVirus");
@@ -74,6 +67,21 @@ public class MetaTreeTests : GameTest
 		view.MediumRoadMaterial = new Material((Shader)null) { name = "medium" };
 		view.HardRoadMaterial = new Material((Shader)null) { name = "hard" };
 		return view;
+	}
+
+	/// <summary>Grows the model's map as MetaTreeController does, a row per visit, until GetRowSize says stop.</summary>
+	internal static MetaTree GrowTree(Model m)
+	{
+		var tree = m.MetaModel.Tree;
+		var generator = new GameObject("generator").AddComponent<MetaDataGenerator>();
+		generator.Init(tree, m.ComplexitySet.TreeParams);
+		int size;
+		while ((size = Logic.GetRowSize(m, tree, tree.Rows.Count)) > 0)
+		{
+			MetaTreeGenerator.AddRow(tree, size);
+			generator.FillMetaData(tree.Rows.Count - 1);
+		}
+		return tree;
 	}
 
 	/// <summary>The map as MetaGameController starts it: Init, off, then on when the state begins.</summary>
@@ -188,15 +196,7 @@ public class MetaTreeTests : GameTest
 		p.RowsWithDoubleFog = p.RowsWithDoubleVirus = 0;
 		p.FogChanceOnSpecialObject = p.VirusWithFogChance = 1;
 		p.FogChanceOnStandardObject = p.VirusNoFogChance = 0;
-		var tree = m.MetaModel.Tree;
-		var generator = new GameObject("generator").AddComponent<MetaDataGenerator>();
-		generator.Init(tree, p);
-		int size;
-		while ((size = Logic.GetRowSize(m, tree, tree.Rows.Count)) > 0)
-		{
-			MetaTreeGenerator.AddRow(tree, size);
-			generator.FillMetaData(tree.Rows.Count - 1);
-		}
+		var tree = GrowTree(m);
 
 		var nodes = tree.Rows.SelectMany(r => r).ToList();
 		var special = Assert.Single(nodes, n => p.SpecialTypes.Contains(n.MetaObject.Data.Type));

@@ -33,18 +33,20 @@ public class NodeChoiceTests : GameTest
 		MetaTreeTests.BuildMap();
 		ShopTests.BuildShop();
 		foreach (var side in new[] { "LeftCounter", "RightCounter" })
-			MetaTreeTests.Child(new GameObject(side), "Counter", typeof(Text));
-		var end = new GameObject("GameEndScreen", typeof(EndGameView));
-		MetaTreeTests.Child(MetaTreeTests.Child(end, "Button", typeof(Button)), "ButtonText", typeof(Text));
-		MetaTreeTests.Child(end, "TitleText", typeof(Text));
-		MetaTreeTests.Child(new GameObject("HelmetUI"), "Stars");
+			BootScene.Put<Text>(side + "/Counter");
+		BootScene.Put<EndGameView>("GameEndScreen");
+		BootScene.Put<Button>("GameEndScreen/Button");
+		BootScene.Put<Text>("GameEndScreen/Button/ButtonText");
+		BootScene.Put<Text>("GameEndScreen/TitleText");
+		BootScene.Put<Transform>("HelmetUI/Stars");
 
 		var overtip = new GameObject("OgranelleOvertip", typeof(SphereCanvas), typeof(MetaObjectOvertip));
 		foreach (var text in new[] { "Name", "Virus", "Desc", "ItemLabel", "ItemDesc1", "ItemDesc2" })
-			MetaTreeTests.Child(overtip, text, typeof(Text));
-		MetaTreeTests.Child(overtip, "GoButtonSelect", typeof(Button), typeof(TargetedUI));
-		MetaTreeTests.Child(overtip, "Back", typeof(RectTransform));
-		MetaTreeTests.Child(overtip, "BackSmall", typeof(RectTransform));
+			BootScene.Put<Text>("OgranelleOvertip/" + text);
+		BootScene.Put<Button>("OgranelleOvertip/GoButtonSelect");
+		BootScene.Put<TargetedUI>("OgranelleOvertip/GoButtonSelect");
+		BootScene.Put<RectTransform>("OgranelleOvertip/Back");
+		BootScene.Put<RectTransform>("OgranelleOvertip/BackSmall");
 		return overtip;
 	}
 

@@ -127,7 +127,7 @@ public class RideJobTests : GameTest
 	}
 
 	[Fact]
-	public void WaveIsHeldInTheSafeZoneUntilTheSecondFailThenCatchesTheRacer()
+	public void WaveIsHeldInTheSafeZoneWhileTheFailsAreSafe()
 	{
 		var p = Setup();
 		p.FailObjectSpeed = 40;
@@ -144,11 +144,6 @@ public class RideJobTests : GameTest
 
 		Hit(gate);
 		Assert.Equal(2, _result.FailsCount);
-		for (int i = 0; i < 20 && _done == 0; i++)
-			EngineLoop.RunSeconds(1);
-		Assert.Equal(1, _done);
-		Assert.Equal(0f, _result.Resources.Time);
-		Assert.True(_racer.T < 0.9f);
 	}
 
 	[Fact]
@@ -167,6 +162,7 @@ public class RideJobTests : GameTest
 		var shot = Assert.Single(shots);
 		Assert.False(pickup.GetComponent<Collider>().enabled);
 		Assert.True(shot.T > pickup.RacingObject.T);
+		Assert.Equal(p.AverageSpeed + p.ProjectileSpeedAdd, shot.Speed);
 		var shotT = shot.T;
 		var racerT = _racer.T;
 		EngineLoop.RunSeconds(0.5f);

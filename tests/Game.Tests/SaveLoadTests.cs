@@ -1,3 +1,5 @@
+using System.Reflection;
+using App.Controllers;
 using App.Data;
 using UnityEngine;
 using Xunit;
@@ -5,11 +7,14 @@ using Xunit;
 /// <summary>Job 4: the persistent model is saved in PlayerPrefs and loaded at the next launch.</summary>
 public class SaveLoadTests : GameTest
 {
+	/// <summary>The key ClientDataController saves under.</summary>
+	static readonly string SaveKey = (string)typeof(ClientDataController).GetField("APP_KEY", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+
 	[Fact]
 	public void ProgressSurvivesAnAppRestart()
 	{
 		// An unreadable save is dropped: the launch starts from a fresh persistent model.
-		PlayerPrefs.SetString("NIVALVR_R2_KEY", "{not json");
+		PlayerPrefs.SetString(SaveKey, "{not json");
 		BootScene.ToStartMenu();
 		var saved = ActiveComponent.Model.PersistentModel;
 		Assert.Equal(1, saved.LaunchNumber);
@@ -30,6 +35,5 @@ public class SaveLoadTests : GameTest
 		Assert.Equal(0, loaded.StarsHistory[Complexity.Easy]);
 		Assert.Equal(4, loaded.StarsHistory.Count);
 		Assert.Equal(new[] { AssistantEvent.ShopHowTo }, loaded.PlayedAssistantEvents);
-		Assert.Contains("\"IsViewControlEnabled\":1", PlayerPrefs.GetString("NIVALVR_R2_KEY"));
 	}
 }

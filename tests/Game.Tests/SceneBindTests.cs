@@ -28,22 +28,15 @@ public class SceneBindTests : GameTest
 		[SceneBind(isOptional: false)] public Slider Required;
 	}
 
-	static GameObject Child(GameObject parent, string name)
-	{
-		var go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		return go;
-	}
-
 	[Fact]
 	public void PathFormsFindGloballyOrUnderTheBaseCreateWhenAskedAndActivateWhenAsked()
 	{
 		var hud = new GameObject("HelmetUI");
 		var globalLabel = new GameObject("Label").AddComponent<Text>();
 		var panel = new GameObject("Panel");
-		var panelLabel = Child(panel, "Label").AddComponent<Text>();
-		var button = Child(panel, "Button");
-		var endScreen = Child(hud, "EndScreen");
+		var panelLabel = RacingScene.Add<Text>("Label", panel.transform);
+		var button = RacingScene.Add<Transform>("Button", panel.transform).gameObject;
+		var endScreen = RacingScene.Add<Transform>("EndScreen", hud.transform).gameObject;
 		var canvas = endScreen.AddComponent<Canvas>();
 		endScreen.SetActive(false);
 

@@ -37,17 +37,21 @@ public class ShopTests : GameTest
 		var screen = new GameObject("ShopScreen");
 		foreach (var name in new[] { "Item1", "Item2" })
 		{
-			var item = MetaTreeTests.Child(screen, name, typeof(RectTransform));
-			item.GetComponent<RectTransform>().anchoredPosition = new Vector2(name == "Item1" ? -300 : 300, 10);
+			var item = "ShopScreen/" + name;
+			BootScene.Put<RectTransform>(item).anchoredPosition = new Vector2(name == "Item1" ? -300 : 300, 10);
 			foreach (var text in new[] { "Name", "DescGame", "DescFiction", "PriceCounter" })
-				MetaTreeTests.Child(item, text, typeof(Text));
-			MetaTreeTests.Child(item, "PriceIcon1", typeof(Image));
-			MetaTreeTests.Child(item, "PriceIcon2", typeof(Image));
-			MetaTreeTests.Child(item, "BuyButtonSelect", typeof(Button), typeof(TargetedUI));
+				BootScene.Put<Text>(item + "/" + text);
+			BootScene.Put<Image>(item + "/PriceIcon1");
+			BootScene.Put<Image>(item + "/PriceIcon2");
+			BootScene.Put<Button>(item + "/BuyButtonSelect");
+			BootScene.Put<TargetedUI>(item + "/BuyButtonSelect");
 		}
-		MetaTreeTests.Child(screen.transform.Find("Item2").gameObject, "CloseButton", typeof(Button), typeof(TargetedUI));
-		var button = MetaTreeTests.Child(new GameObject("BottomButton"), "Button", typeof(Button), typeof(TargetedUI), typeof(BoxCollider));
-		MetaTreeTests.Child(button, "Name", typeof(Text));
+		BootScene.Put<Button>("ShopScreen/Item2/CloseButton");
+		BootScene.Put<TargetedUI>("ShopScreen/Item2/CloseButton");
+		BootScene.Put<Button>("BottomButton/Button");
+		BootScene.Put<TargetedUI>("BottomButton/Button");
+		BootScene.Put<BoxCollider>("BottomButton/Button");
+		BootScene.Put<Text>("BottomButton/Button/Name");
 		return screen;
 	}
 

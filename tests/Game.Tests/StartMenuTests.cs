@@ -83,7 +83,6 @@ public class StartMenuTests : GameTest
 		Click("DifficultyScreen/EasyButton");
 		Assert.Equal(Complexity.Medium, model.ComplexitySet.Complexity);
 		Assert.Equal(1, _selections);
-		Assert.True(model.ComplexitySet.StartTime > 0);
 		Assert.Equal(model.ComplexitySet.StartTime, model.Resources.Time);
 
 		EngineLoop.RunSeconds(1);

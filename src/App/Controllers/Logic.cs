@@ -523,7 +523,7 @@ namespace App.Controllers
         // Items
         //
 
-        static bool HasItem(Model m, ItemType t)
+        private static bool HasItem(Model m, ItemType t)
         {
             foreach (var item in m.Items)
             {
@@ -535,7 +535,7 @@ namespace App.Controllers
             return false;
         }
 
-        static float GetItemsValue(Model m, ItemType t)
+        private static float GetItemsValue(Model m, ItemType t)
         {
             var value = 0f;
             foreach (var item in m.Items)
@@ -548,7 +548,7 @@ namespace App.Controllers
             return value;
         }
 
-        static Item FindUnusedItem(Model m, ItemType t)
+        private static Item FindUnusedItem(Model m, ItemType t)
         {
             foreach (var item in m.Items)
             {
