@@ -86,7 +86,7 @@ namespace Sheets
             var id = parts.Length > 0 ? Uri.UnescapeDataString(parts[0]) : "";
             var dir = Path.Combine(_root, id);
 
-            if (IsName(id) && Directory.Exists(dir))
+            if (Directory.Exists(dir))
             {
                 if (parts.Length == 1)
                 {
@@ -102,7 +102,7 @@ namespace Sheets
                 {
                     var name = Uri.UnescapeDataString(parts[1]);
                     var file = Path.Combine(dir, name + ".csv");
-                    if (IsName(name) && File.Exists(file))
+                    if (File.Exists(file))
                     {
                         status = 200;
                         body = File.ReadAllText(file);
@@ -119,14 +119,6 @@ namespace Sheets
             context.Response.ContentLength64 = bytes.Length;
             context.Response.OutputStream.Write(bytes, 0, bytes.Length);
             context.Response.Close();
-        }
-
-        /// <summary>
-        /// A name must stay inside its folder.
-        /// </summary>
-        private static bool IsName(string name)
-        {
-            return name.Length > 0 && name != "." && name != ".." && name.IndexOfAny(new[] { '/', '\\' }) < 0;
         }
 
         private static int FreePort()

@@ -22,11 +22,7 @@ namespace UnityEngine
 
 		public Transform transform => gameObject?.transform;
 
-		public string tag
-		{
-			get => gameObject.tag;
-			set => gameObject.tag = value;
-		}
+		public string tag => gameObject.tag;
 
 		internal override string GetName() => gameObject != null ? gameObject.name : base.GetName();
 
@@ -39,8 +35,6 @@ namespace UnityEngine
 		}
 
 		public T GetComponent<T>() => gameObject.GetComponent<T>();
-
-		public Component GetComponent(Type type) => gameObject.GetComponent(type);
 
 		public T[] GetComponents<T>() => gameObject.GetComponents<T>();
 
@@ -86,19 +80,6 @@ namespace UnityEngine
 				return null;
 			}
 			return EngineLoop.StartCoroutine(this, routine);
-		}
-
-		public void StopCoroutine(Coroutine routine)
-		{
-			if (routine != null)
-				routine.Stop();
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (var c in Coroutines.ToArray())
-				if (c.Routine == routine)
-					c.Stop();
 		}
 
 		public void StopAllCoroutines()

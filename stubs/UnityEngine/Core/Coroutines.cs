@@ -4,12 +4,8 @@ using System.Collections;
 
 namespace UnityEngine
 {
-	public class YieldInstruction
-	{
-	}
-
 	/// <summary>Resumes the coroutine once this much scaled game time has passed.</summary>
-	public sealed class WaitForSeconds : YieldInstruction
+	public sealed class WaitForSeconds
 	{
 		internal readonly float Seconds;
 
@@ -20,18 +16,18 @@ namespace UnityEngine
 	}
 
 	/// <summary>Resumes the coroutine at the end of the frame, after LateUpdate and OnGUI.</summary>
-	public sealed class WaitForEndOfFrame : YieldInstruction
+	public sealed class WaitForEndOfFrame
 	{
 	}
 
 	/// <summary>A pending level load; done after the swap at the end of the frame.</summary>
-	public class AsyncOperation : YieldInstruction
+	public class AsyncOperation
 	{
 		public bool isDone { get; internal set; }
 	}
 
 	/// <summary>A running coroutine; yield it to wait until it ends.</summary>
-	public sealed class Coroutine : YieldInstruction
+	public sealed class Coroutine
 	{
 		internal readonly MonoBehaviour Owner;
 		internal readonly IEnumerator Routine;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum PrimitiveType { Sphere = 0, Capsule = 1, Cylinder = 2, Cube = 3, Plane = 4, Quad = 5 }
+	public enum PrimitiveType { Cube = 3 }
 
 	/// <summary>A named object in the world holding a Transform and other components.</summary>
 	public sealed class GameObject : Object
@@ -60,11 +60,7 @@ namespace UnityEngine
 		}
 
 		[Obsolete("use activeSelf / SetActive")]
-		public bool active
-		{
-			get => activeInHierarchy;
-			set => SetActive(value);
-		}
+		public bool active => activeInHierarchy;
 
 		public void SetActive(bool value)
 		{
@@ -254,8 +250,6 @@ namespace UnityEngine
 			go.AddComponent<MeshRenderer>();
 			if (type == PrimitiveType.Cube)
 				go.AddComponent<BoxCollider>();
-			else if (type == PrimitiveType.Sphere)
-				go.AddComponent<SphereCollider>();
 			return go;
 		}
 	}

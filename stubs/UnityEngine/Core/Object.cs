@@ -70,9 +70,6 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original) => Cloner.Clone(original, null);
 
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) =>
-			Cloner.Clone(original, (position, rotation));
-
 		public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null);
 
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
@@ -114,7 +111,6 @@ namespace UnityEngine
 
 	public enum HideFlags
 	{
-		None = 0,
 		DontSave = 52,
 		HideAndDontSave = 61
 	}

@@ -69,8 +69,6 @@ namespace UnityEngine
 			return m;
 		}
 
-		public Matrix4x4 inverse => Inverse(this);
-
 		/// <summary>General inverse; a singular matrix gives the zero matrix.</summary>
 		public static Matrix4x4 Inverse(Matrix4x4 m)
 		{

@@ -8,7 +8,7 @@ namespace UnityEngine
 	/// Rotation as a unit quaternion. Euler angles are in degrees and apply Z, then X, then Y,
 	/// as in the engine (left-handed axes: Euler(0, 90, 0) turns forward to right).
 	/// </summary>
-	public struct Quaternion : IEquatable<Quaternion>
+	public struct Quaternion
 	{
 		public float x;
 		public float y;
@@ -168,10 +168,6 @@ namespace UnityEngine
 		/// <summary>Approximate equality, as in the engine (same rotation within a tiny angle).</summary>
 		public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 0.999999f;
 		public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
-
-		public bool Equals(Quaternion other) => x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w);
-		public override bool Equals(object obj) => obj is Quaternion other && Equals(other);
-		public override int GetHashCode() => HashCode.Combine(x, y, z, w);
 
 		public override string ToString() =>
 			string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);

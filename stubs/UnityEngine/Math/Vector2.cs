@@ -5,7 +5,7 @@ using System.Globalization;
 namespace UnityEngine
 {
 	/// <summary>2D vector with the engine's operators and conversions to and from Vector3.</summary>
-	public struct Vector2 : IEquatable<Vector2>
+	public struct Vector2
 	{
 		public float x;
 		public float y;
@@ -47,18 +47,12 @@ namespace UnityEngine
 
 		public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
 		public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-		public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
-		public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
 		public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
 		public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
 
 		/// <summary>Approximate equality, as in the engine.</summary>
 		public static bool operator ==(Vector2 a, Vector2 b) => (a - b).sqrMagnitude < 9.99999944E-11f;
 		public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
-
-		public bool Equals(Vector2 other) => x.Equals(other.x) && y.Equals(other.y);
-		public override bool Equals(object obj) => obj is Vector2 other && Equals(other);
-		public override int GetHashCode() => HashCode.Combine(x, y);
 
 		public override string ToString() =>
 			string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1})", x, y);

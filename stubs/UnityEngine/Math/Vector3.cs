@@ -5,7 +5,7 @@ using System.Globalization;
 namespace UnityEngine
 {
 	/// <summary>3D vector with the engine's operators and helpers.</summary>
-	public struct Vector3 : IEquatable<Vector3>
+	public struct Vector3
 	{
 		public float x;
 		public float y;
@@ -87,10 +87,6 @@ namespace UnityEngine
 		/// <summary>Approximate equality, as in the engine.</summary>
 		public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 9.99999944E-11f;
 		public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
-
-		public bool Equals(Vector3 other) => x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z);
-		public override bool Equals(object obj) => obj is Vector3 other && Equals(other);
-		public override int GetHashCode() => HashCode.Combine(x, y, z);
 
 		public override string ToString() =>
 			string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z);

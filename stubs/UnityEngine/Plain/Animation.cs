@@ -59,16 +59,16 @@ namespace UnityEngine
 		public float length { get; }
 	}
 
-	/// <summary>Legacy animation: keeps its clips; a play ends at once.</summary>
+	/// <summary>Legacy animation: added clips are not kept; a play ends at once.</summary>
 	public sealed class Animation : Behaviour
 	{
-		private readonly Dictionary<string, AnimationClip> _clips = new Dictionary<string, AnimationClip>();
-
 		public AnimationClip clip { get; set; }
 
 		public bool isPlaying => false;
 
-		public void AddClip(AnimationClip clip, string newName) => _clips[newName] = clip;
+		public void AddClip(AnimationClip clip, string newName)
+		{
+		}
 
 		public bool Play() => clip != null;
 	}

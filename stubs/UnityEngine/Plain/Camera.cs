@@ -1,7 +1,7 @@
 // Engine stand-in: cameras (plain: values kept, nothing drawn).
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+	public enum CameraClearFlags { Skybox = 1, SolidColor = 2 }
 
 	/// <summary>A camera that keeps its settings; rendering does nothing. Projections follow its transform and field of view.</summary>
 	public class Camera : Behaviour

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum MeshTopology { Triangles = 0, Quads = 2, Lines = 3, LineStrip = 4, Points = 5 }
+	public enum MeshTopology { Triangles = 0 }
 
 	/// <summary>A mesh that keeps its vertices and the indices of each submesh.</summary>
 	public sealed class Mesh : Object

@@ -15,7 +15,7 @@ namespace UnityEngine
 
 	public struct RaycastHit
 	{
-		public Collider collider { get; set; }
+		public Collider collider { get; }
 	}
 
 	/// <summary>A collider that keeps its settings; its bounds sit at the object's position.</summary>
@@ -45,7 +45,7 @@ namespace UnityEngine
 
 	public class SphereCollider : Collider
 	{
-		public Vector3 center { get; set; }
+		public Vector3 center { get; }
 		public float radius { get; set; } = 0.5f;
 
 		/// <summary>The sphere's box at the object's position (plus center), its radius scaled by the largest axis of the lossy scale.</summary>
@@ -91,7 +91,6 @@ namespace UnityEngine
 		public int value { get; set; }
 
 		public static implicit operator int(LayerMask mask) => mask.value;
-		public static implicit operator LayerMask(int value) => new LayerMask { value = value };
 
 		public static int NameToLayer(string layerName)
 		{

@@ -1,10 +1,10 @@
 // Engine stand-in: textures (plain: sizes and settings kept, no pixels drawn).
 namespace UnityEngine
 {
-	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-	public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Default = 7 }
-	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
-	public enum CubemapFace { Unknown = -1, PositiveX = 0, NegativeX = 1, PositiveY = 2, NegativeY = 3, PositiveZ = 4, NegativeZ = 5 }
+	public enum TextureFormat { RGB24 = 3 }
+	public enum RenderTextureFormat { ARGB32 = 0, Default = 7 }
+	public enum TextureWrapMode { Clamp = 1 }
+	public enum CubemapFace { PositiveX = 0, NegativeX = 1, PositiveY = 2, NegativeY = 3, PositiveZ = 4, NegativeZ = 5 }
 
 	public class Texture : Object
 	{
@@ -13,19 +13,18 @@ namespace UnityEngine
 		public TextureWrapMode wrapMode { get; set; }
 	}
 
-	/// <summary>A texture that keeps the pixels set on it.</summary>
+	/// <summary>A texture of a given size; the pixels set on it are not kept.</summary>
 	public sealed class Texture2D : Texture
 	{
-		private Color[] _pixels;
-
 		public Texture2D(int width, int height, TextureFormat format, bool mipChain)
 		{
 			this.width = width;
 			this.height = height;
-			_pixels = new Color[width * height];
 		}
 
-		public void SetPixels(Color[] colors) => _pixels = (Color[])colors.Clone();
+		public void SetPixels(Color[] colors)
+		{
+		}
 
 		/// <summary>Nothing is rendered, so there are no pixels to read: does nothing.</summary>
 		public void ReadPixels(Rect source, int destX, int destY)

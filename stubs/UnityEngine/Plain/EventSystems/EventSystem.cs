@@ -18,11 +18,7 @@ namespace UnityEngine.EventSystems
 		}
 	}
 
-	public abstract class AbstractEventData
-	{
-	}
-
-	public class BaseEventData : AbstractEventData
+	public class BaseEventData
 	{
 		public BaseEventData(EventSystem eventSystem)
 		{

@@ -23,16 +23,12 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public abstract class MaskableGraphic : Graphic
-	{
-	}
-
-	public class Text : MaskableGraphic
+	public class Text : Graphic
 	{
 		public virtual string text { get; set; } = "";
 	}
 
-	public class Image : MaskableGraphic
+	public class Image : Graphic
 	{
 		private float _fillAmount = 1f;
 

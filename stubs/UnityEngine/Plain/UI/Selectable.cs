@@ -4,23 +4,11 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-	public class Selectable : UIBehaviour, IPointerEnterHandler, IPointerExitHandler, IDeselectHandler
+	public class Selectable : UIBehaviour
 	{
 		public bool interactable { get; set; } = true;
 
 		public virtual bool IsInteractable() => interactable;
-
-		public virtual void OnPointerEnter(PointerEventData eventData)
-		{
-		}
-
-		public virtual void OnPointerExit(PointerEventData eventData)
-		{
-		}
-
-		public virtual void OnDeselect(BaseEventData eventData)
-		{
-		}
 	}
 
 	public class Button : Selectable, IPointerClickHandler
@@ -29,7 +17,7 @@ namespace UnityEngine.UI
 		{
 		}
 
-		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+		public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
 
 		/// <summary>A click invokes onClick when the button is active and interactable.</summary>
 		public virtual void OnPointerClick(PointerEventData eventData)

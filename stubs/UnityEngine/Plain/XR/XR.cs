@@ -18,7 +18,7 @@ namespace UnityEngine.XR
 	public static class XRSettings
 	{
 		public static bool showDeviceView { get; set; } = true;
-		public static int eyeTextureWidth { get; set; }
-		public static int eyeTextureHeight { get; set; }
+		public static int eyeTextureWidth { get; }
+		public static int eyeTextureHeight { get; }
 	}
 }
