@@ -525,14 +525,7 @@ namespace App.Controllers
 
         private static bool HasItem(Model m, ItemType t)
         {
-            foreach (var item in m.Items)
-            {
-                if (item.Data.Type == t)
-                {
-                    return true;
-                }
-            }
-            return false;
+            return m.ItemsCount.ContainsKey(t);
         }
 
         private static float GetItemsValue(Model m, ItemType t)
