@@ -51,6 +51,33 @@ public class NodeChoiceTests : GameTest
 	}
 
 	[Fact]
+	public void WithHeadAimTheOvertipStaysOpenWhileLookedAtAndClosesWhenTheHeadTurnsAway()
+	{
+		MetaTreeTests.StartGame(Complexity.Medium, out var m, out var vm);
+		var overtip = BuildMetaScene();
+		overtip.transform.Find("Back").GetComponent<RectTransform>().sizeDelta = new Vector2(0.6f, 0.4f);
+		var meta = new GameObject("state").AddComponent<MetaGameController>();
+		meta.Init();
+		meta.Disable();
+		meta.Enable();
+		EngineLoop.RunSeconds(5f);
+		ShopTests.Click(GameObject.Find("ShopScreen"), "Item2/CloseButton");
+		vm.IsAimPresented = true;
+
+		var next = m.MetaModel.Tree.NextFromRootNodes.Single();
+		var head = Camera.main.transform;
+		head.rotation = Quaternion.LookRotation(vm.Nodes[next].transform.position - head.position);
+		EngineLoop.Send(vm.Nodes[next].gameObject, "OnMouseDown");
+		EngineLoop.RunSeconds(0.5f);
+		Assert.True(overtip.activeSelf);
+		Assert.Equal(next.MetaObject.Data.Name, overtip.transform.Find("Name").GetComponent<Text>().text);
+
+		head.rotation = Quaternion.Euler(0f, 60f, 0f) * head.rotation;
+		EngineLoop.Frame();
+		Assert.False(overtip.activeSelf);
+	}
+
+	[Fact]
 	public void GoOnTheOvertipOfANextNodePushesItsRacingStepAndEndsTheMapState()
 	{
 		MetaTreeTests.StartGame(Complexity.Medium, out var m, out var vm);

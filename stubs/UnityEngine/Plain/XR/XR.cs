@@ -1,4 +1,4 @@
-// Engine stand-in: XR (plain: no device; settings kept).
+// Engine stand-in: XR (plain: no device; settings kept; the eye texture is the screen).
 namespace UnityEngine.XR
 {
 	public static class InputTracking
@@ -18,7 +18,7 @@ namespace UnityEngine.XR
 	public static class XRSettings
 	{
 		public static bool showDeviceView { get; set; } = true;
-		public static int eyeTextureWidth { get; }
-		public static int eyeTextureHeight { get; }
+		public static int eyeTextureWidth => Screen.width;
+		public static int eyeTextureHeight => Screen.height;
 	}
 }
