@@ -3,6 +3,7 @@ using System.Linq;
 using App.Controllers;
 using App.Controllers.Meta;
 using App.Data;
+using App.Models;
 using App.Views.Meta;
 using Unity.Components.UI;
 using UnityEngine;
@@ -50,18 +51,25 @@ public class NodeChoiceTests : GameTest
 		return overtip;
 	}
 
-	[Fact]
-	public void WithHeadAimTheOvertipStaysOpenWhileLookedAtAndClosesWhenTheHeadTurnsAway()
+	/// <summary>Starts a Medium game in the map state and closes the shop it opens with.</summary>
+	static MetaGameController OpenMap(out Model m, out ViewModel vm, out GameObject overtip)
 	{
-		MetaTreeTests.StartGame(Complexity.Medium, out var m, out var vm);
-		var overtip = BuildMetaScene();
-		overtip.transform.Find("Back").GetComponent<RectTransform>().sizeDelta = new Vector2(0.6f, 0.4f);
+		MetaTreeTests.StartGame(Complexity.Medium, out m, out vm);
+		overtip = BuildMetaScene();
 		var meta = new GameObject("state").AddComponent<MetaGameController>();
 		meta.Init();
 		meta.Disable();
 		meta.Enable();
 		EngineLoop.RunSeconds(5f);
 		ShopTests.Click(GameObject.Find("ShopScreen"), "Item2/CloseButton");
+		return meta;
+	}
+
+	[Fact]
+	public void WithHeadAimTheOvertipStaysOpenWhileLookedAtAndClosesWhenTheHeadTurnsAway()
+	{
+		OpenMap(out var m, out var vm, out var overtip);
+		overtip.transform.Find("Back").GetComponent<RectTransform>().sizeDelta = new Vector2(0.6f, 0.4f);
 		vm.IsAimPresented = true;
 
 		var next = m.MetaModel.Tree.NextFromRootNodes.Single();
@@ -80,16 +88,9 @@ public class NodeChoiceTests : GameTest
 	[Fact]
 	public void GoOnTheOvertipOfANextNodePushesItsRacingStepAndEndsTheMapState()
 	{
-		MetaTreeTests.StartGame(Complexity.Medium, out var m, out var vm);
-		var overtip = BuildMetaScene();
-		var meta = new GameObject("state").AddComponent<MetaGameController>();
-		meta.Init();
-		meta.Disable();
+		var meta = OpenMap(out var m, out var vm, out var overtip);
 		meta.StateDone.AddListener(OnStateDone);
 		vm.FlightToNewNodeStarted.AddListener(OnFlight);
-		meta.Enable();
-		EngineLoop.RunSeconds(5f);
-		ShopTests.Click(GameObject.Find("ShopScreen"), "Item2/CloseButton");
 		var tree = m.MetaModel.Tree;
 
 		// A node further on shows its overtip without the Go button.
