@@ -82,9 +82,9 @@ public class ActivityTrigger : MonoBehaviour
                 newState = false;
             }
 
-            // activeInHierarchy is also false when a parent is inactive, so SetActive can run on
-            // an object whose own flag already matches; it sets only the object's own flag.
-            if (obj.activeInHierarchy != newState)
+            // The object's own flag is compared, since activeInHierarchy is also false when a
+            // parent is inactive.
+            if (obj.activeSelf != newState)
             {
                 obj.SetActive(newState);
             }

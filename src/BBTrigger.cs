@@ -1,15 +1,17 @@
 using UnityEngine;
 using System;
+using System.Collections.Generic;
 
 /// <summary>
-/// Trigger zone that activates when a collider tagged ActivatorTag enters and deactivates when it
-/// leaves.
+/// Trigger zone that activates when a collider tagged ActivatorTag enters and deactivates when the
+/// last such collider leaves.
 /// </summary>
 [RequireComponent(typeof(BoxCollider))]
 public class BBTrigger : Trigger
 {
 
   public string ActivatorTag = String.Empty;
+  private readonly HashSet<Collider> _activators = new HashSet<Collider>();
   public BoxCollider Box
   {
     get
@@ -56,6 +58,7 @@ public class BBTrigger : Trigger
   {
     if (IsActivator(other))
     {
+      _activators.Add(other);
       Activate();
     }
   }
@@ -64,7 +67,14 @@ public class BBTrigger : Trigger
   {
     if (IsActivator(other))
     {
-      Deactivate();
+      _activators.Remove(other);
+      // The zone stays active while another activator is still inside; one destroyed inside sends
+      // no exit, so it no longer counts.
+      _activators.RemoveWhere(c => c == null);
+      if (_activators.Count == 0)
+      {
+        Deactivate();
+      }
     }
   }
 }

@@ -46,7 +46,7 @@ public class CreepController : MonoBehaviour {
         // instead of along one line.
         Quaternion rot = Quaternion.AngleAxis(_angleOffset, Spline.GetTangentAt(T).normalized);
         transform.position = Spline.GetPositionAt(T) + _offset + _dOffset * (rot * offset);
-        transform.Rotate(transform.forward, Mathf.MoveTowards(_angle, 360, Time.deltaTime * 30 * Random.value));
+        transform.Rotate(Vector3.forward, Mathf.MoveTowards(_angle, 360, Time.deltaTime * 30 * Random.value));
         if (_angle >= 360) _angle = 0;
         // The clamp makes T exactly 1 at the end, so this equality check is reached.
         if (T == 1)

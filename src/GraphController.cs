@@ -7,7 +7,7 @@ using UnityEngine.UI;
 public class GraphController : MonoBehaviour {
 	Graph _graph;
 
-	public System.Collections.Generic.List<Node> Nodes => _graph.Nodes;
+	public System.Collections.Generic.List<Node> Nodes { get { TryBuildGraph (); return _graph.Nodes; } }
 
 	/// <summary>
 	/// Builds only when no graph exists yet, so later child changes need RebuildGraph.
@@ -63,7 +63,7 @@ public class GraphController : MonoBehaviour {
 	}
 	
 	public void GenerateSquareBoard( int size ){
-		// Needs a built graph, as ClearConnections reads _graph without building it.
+		// ClearConnections builds the graph first when none exists yet.
 		ClearConnections ();
 		var i =0 ;
 		var childs = transform.childCount;
@@ -130,6 +130,7 @@ public class GraphController : MonoBehaviour {
 	}
 	
 	public void ClearConnections(){
+		TryBuildGraph ();
 		for (var i = 0; i < _graph.Nodes.Count; i++) {
 			_graph.Nodes [i].IncomingArcs.Clear ();
 			_graph.Nodes [i].OutgoingArcs.Clear ();
@@ -152,6 +153,7 @@ public class GraphController : MonoBehaviour {
 	}
 	
 	public void ConnectLinear(){
+		TryBuildGraph ();
 		for ( var i=1;i < _graph.Nodes.Count; i++ ){
 			var a = _graph.Nodes[ i-1 ];
 			var b = _graph.Nodes[ i ];
@@ -160,6 +162,7 @@ public class GraphController : MonoBehaviour {
 	}
 	
 	public GraphNode GetRandomNode(){
+		TryBuildGraph ();
 		GraphNode result = null;
 		if ( _graph.Nodes.Count > 0 )
 			result = _graph.Nodes[ UnityEngine.Random.Range ( 0 , _graph.Nodes.Count ) ].DataNode;

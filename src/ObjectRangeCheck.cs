@@ -68,6 +68,8 @@ public class ObjectRangeCheck : MonoBehaviour
             for (int j = 0; j < count; j++)
             {
                 obj = _objects[j];
+                // Objects destroyed since Start are skipped.
+                if (obj == null) continue;
 
                 // Matches by name, so objects with the same name count as the same entry.
                 if (_closeObjs.TryGetValue(obj.name, out _))
@@ -118,6 +120,7 @@ public class ObjectRangeCheck : MonoBehaviour
         for (int j = 0; j < bCount; j++)
         {
             GameObject obj = _objects[j];
+            if (obj == null) continue;
             var rend = obj.GetComponent<Renderer>();
 
             // TryAdd returns false for an existing name, so each name is logged only once.

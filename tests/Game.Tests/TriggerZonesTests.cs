@@ -26,4 +26,21 @@ public class TriggerZonesTests : GameTest
 		EngineLoop.RunSeconds(1.5f);
 		Assert.Equal(1f, Time.timeScale);
 	}
+
+	[Fact]
+	public void BBTriggerStaysActiveUntilTheLastActivatorLeaves()
+	{
+		var zone = new GameObject("zone").AddComponent<BBTrigger>();
+		var first = new GameObject("first").AddComponent<BoxCollider>();
+		var second = new GameObject("second").AddComponent<BoxCollider>();
+		EngineLoop.RunFrames(1);
+
+		EngineLoop.Send(zone.gameObject, "OnTriggerEnter", first);
+		EngineLoop.Send(zone.gameObject, "OnTriggerEnter", second);
+		EngineLoop.Send(zone.gameObject, "OnTriggerExit", first);
+		Assert.True(zone.Active);
+
+		EngineLoop.Send(zone.gameObject, "OnTriggerExit", second);
+		Assert.False(zone.Active);
+	}
 }
