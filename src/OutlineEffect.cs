@@ -81,10 +81,11 @@ public class OutlineEffect : MonoBehaviour
             // frame. It clears to transparent, so only the outlined object leaves alpha in the
             // texture.
             _effectCamera = _effectObject.AddComponent<Camera>();
-            _effectCamera.useOcclusionCulling = false;
             _effectCamera.enabled = false;
-            // Copies the host camera's settings before clear flags and background are overridden.
+            // Copies the host camera's settings before occlusion culling, clear flags and
+            // background are overridden.
             _effectCamera.CopyFrom(GetComponent<Camera>());
+            _effectCamera.useOcclusionCulling = false;
             _effectCamera.clearFlags = CameraClearFlags.SolidColor;
             _effectCamera.backgroundColor = Color.clear;
 
@@ -164,7 +165,7 @@ public class OutlineEffect : MonoBehaviour
 
                 _applyMat.SetTexture("_AlphaTex", temp);
 
-                Graphics.Blit(source, null, _applyMat);
+                Graphics.Blit(source, destination, _applyMat);
             }
             finally
             {

@@ -108,6 +108,10 @@ public class RaysController : MonoBehaviour
         {
             DestroyImmediate(m_Material2);
         }
+        if (m_MaterialBlur)
+        {
+            DestroyImmediate(m_MaterialBlur);
+        }
         if (m_MaterialF)
         {
             DestroyImmediate(m_MaterialF);

@@ -178,9 +178,13 @@ public class RuntimeBatch : MonoBehaviour
                 newObject.AddComponent<MeshRenderer>();
             }
             newObject.GetComponent<MeshFilter>().mesh = mesh;
-            // Every merged group gets the material of the first collected node for this tag, so
-            // sources are assumed to share one material.
-            newObject.GetComponent<Renderer>().material = _nodes[0].GetComponent<Renderer>().material;
+            // Every merged group gets the material of the first collected node with a Renderer for
+            // this tag, so sources are assumed to share one material.
+            GameObject first = _nodes.Find(n => n.GetComponent<Renderer>() != null);
+            if (first != null)
+            {
+                newObject.GetComponent<Renderer>().material = first.GetComponent<Renderer>().material;
+            }
             
             return newObject;
         }
@@ -213,7 +217,7 @@ public class RuntimeBatch : MonoBehaviour
         foreach(GameObject o in _nodes)
         {
             MeshFilter mf = o.GetComponent<MeshFilter>();
-            if (mf == null) 
+            if (mf == null || mf.sharedMesh == null) 
             {
                 continue;
             }

@@ -38,6 +38,13 @@ public class Uber : MonoBehaviour
 		}
 		cubeCam.SetActive(false);
 	}
+
+	void OnDestroy()
+	{
+		Destroy(cubeCam);
+		Destroy(cubeRT);
+		Destroy(camCubemap);
+	}
 	
 	GameObject[] uberLights;
 	Cubemap camCubemap;

@@ -67,6 +67,14 @@ public class VeryCheapBloomController : MonoBehaviour
 		}
 	}
 
+	protected void OnDestroy()
+	{
+		if (m_tempRT)
+		{
+			DestroyImmediate(m_tempRT);
+		}
+	}
+
 	/// <summary>
 	/// Called on start
 	/// </summary>

@@ -11,7 +11,7 @@ public class VoronoiController : MonoBehaviour
     private Material bgMaterial;
     private Mesh bgMesh;
     /// <summary>
-    /// Never assigned, so OnRenderObject's check always fails and only the Update draw happens.
+    /// Never assigned; the draws use no mask.
     /// </summary>
     private Texture2D bgMask;
     private Texture2D displMap;
@@ -50,6 +50,10 @@ public class VoronoiController : MonoBehaviour
 	
     void Update()
     {
+		if (bgMaterial == null)
+		{
+			return;
+		}
 		// Keys are held, and the first match wins, so F1 takes priority over the later keys.
 		if (Input.GetKey (KeyCode.F1)) {
 			bgMaterial.SetFloat("_ShowVoronoi", 0.0f);	
@@ -118,7 +122,6 @@ public class VoronoiController : MonoBehaviour
 		{
 			// Drawing in Update happens outside camera rendering, so this draw may be overwritten
 			// by the frame clear.
-			bgMaterial.SetPass(0);
 			bgMaterial.SetTexture("_DisplMap", displMap);
 			bgMaterial.SetFloat("_Width", Screen.width);
 			bgMaterial.SetFloat("_Height", Screen.height);
@@ -127,15 +130,15 @@ public class VoronoiController : MonoBehaviour
 			bgMaterial.SetFloat("_RotX", rotDeltaX * -0.1f);
 			bgMaterial.SetFloat("_RotY", rotDeltaY * 0.1f);
 			bgMaterial.SetFloat("_Zoom", zoom);
+			bgMaterial.SetPass(0);
 			Graphics.DrawMeshNow(bgMesh, Matrix4x4.identity);              
 		}
     }
 
     public void OnRenderObject()
     {
-       	if (bgMaterial != null && bgMesh != null && bgMask != null)
+       	if (bgMaterial != null && bgMesh != null)
         {
-			bgMaterial.SetPass(0);
 			bgMaterial.SetTexture("_DisplMap", displMap);
 			bgMaterial.SetFloat("_Width", Screen.width);
 			bgMaterial.SetFloat("_Height", Screen.height);
@@ -143,7 +146,13 @@ public class VoronoiController : MonoBehaviour
 			bgMaterial.SetFloat("_RotX", rotDeltaX * -0.1f);
 			bgMaterial.SetFloat("_RotY", rotDeltaY * 0.1f);
 			bgMaterial.SetFloat("_Zoom", zoom);
+			bgMaterial.SetPass(0);
 			Graphics.DrawMeshNow(bgMesh, Matrix4x4.identity);              
 		}
     }
+
+	void OnDestroy()
+	{
+		Destroy(bgMesh);
+	}
 }

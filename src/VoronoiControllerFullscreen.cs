@@ -39,6 +39,8 @@ public class VoronoiControllerFullscreen : MonoBehaviour
  
     void Update()
     {
+        if (bgMaterial == null)
+            return;
         // GetKey re-applies the value every frame while the key is held. If several are held, the
         // first in F1 to F6 order wins.
         if (Input.GetKey(KeyCode.F1))
@@ -118,7 +120,6 @@ public class VoronoiControllerFullscreen : MonoBehaviour
     {
         if (bgMaterial != null && bgMesh != null )
         {   
-            bgMaterial.SetPass(0);
             bgMaterial.SetTexture("_DisplMap",displMap);
             bgMaterial.SetFloat("_Width", Screen.width);
             bgMaterial.SetFloat("_Height",  Screen.height);
@@ -127,8 +128,14 @@ public class VoronoiControllerFullscreen : MonoBehaviour
             bgMaterial.SetFloat("_RotX", rotDeltaX * -0.1f);
             bgMaterial.SetFloat("_RotY", rotDeltaY * 0.1f);
             bgMaterial.SetFloat("_Zoom", this.zoom);
+            bgMaterial.SetPass(0);
             Graphics.DrawMeshNow(bgMesh, Matrix4x4.identity);
         }
+    }
+ 
+    void OnDestroy()
+    {
+        Destroy(bgMesh);
     }
  
     private float rotDeltaX = 0.0f;

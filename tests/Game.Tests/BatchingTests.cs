@@ -50,4 +50,28 @@ public class BatchingTests : GameTest
 		batcher.ShowObjects(true);
 		Assert.True(a.activeSelf && b.activeSelf);
 	}
+
+	[Fact]
+	public void EmptyLeafAndMeshlessFilterInAGroupAreSkippedAndThePiecesMaterialIsUsed()
+	{
+		var rocks = new GameObject("rocks");
+		for (int i = 9; i >= 1; i--)
+			rocks.tag = "Batch" + i;
+		// Collected first: a grouping leaf with no renderer, then a filter with no mesh yet.
+		new GameObject("group").transform.parent = rocks.transform;
+		var hollow = new GameObject("hollow");
+		hollow.transform.parent = rocks.transform;
+		hollow.AddComponent<MeshFilter>();
+		var rockMaterial = new Material((Shader)null) { name = "Rock" };
+		Piece("a", rocks, Vector3.zero, rockMaterial);
+		Piece("b", rocks, Vector3.right, rockMaterial);
+		var batcher = new GameObject("batcher").AddComponent<RuntimeBatch>();
+
+		EngineLoop.RunFrames(1);
+
+		Assert.Equal(1, batcher.transform.childCount);
+		var merged = batcher.transform.GetChild(0);
+		Assert.Equal(6, merged.GetComponent<MeshFilter>().sharedMesh.vertexCount);
+		Assert.StartsWith("Rock", merged.GetComponent<Renderer>().sharedMaterial?.name);
+	}
 }

@@ -28,4 +28,20 @@ public class ImageEffectsTests : GameTest
 		EngineLoop.RunFrames(1);
 		Assert.Equal(new Vector4(11, 2, 3, 0.25f), material.GetVector("_Fade0"));
 	}
+
+	[Fact]
+	public void VoronoiBackgroundSetsItsDrawValuesWhenACameraRenders()
+	{
+		var background = new GameObject("bg");
+		var renderer = background.AddComponent<MeshRenderer>();
+		renderer.sharedMaterial = new Material((Shader)null);
+		var voronoi = background.AddComponent<VoronoiController>();
+		EngineLoop.RunFrames(1);
+		var material = renderer.sharedMaterial;
+		material.SetFloat("_Zoom", 0f);
+
+		// The engine sends OnRenderObject after each camera renders.
+		voronoi.OnRenderObject();
+		Assert.Equal(2f, material.GetFloat("_Zoom"));
+	}
 }
