@@ -1,6 +1,7 @@
 using App.Controllers;
 using App.Controllers.LogicEvents;
 using App.Data;
+using App.Models;
 using UnityEngine;
 using Xunit;
 
@@ -56,6 +57,24 @@ public class LogicEventsTests : GameTest
 		Assert.False(DialogsPlaying);
 
 		ActiveComponent.Model.ScoreValue = 5;
+		EngineLoop.RunFrames(2);
+		Assert.True(DialogsPlaying);
+	}
+
+	[Fact]
+	public void StarConditionIsCheckedWhenAGameResultComes()
+	{
+		var ev = AddEvent("MetagameStart_1");
+		ev.StarCondition.Active = true;
+		ev.StarCondition.MinStarCount = 2;
+		ev.StarCondition.MaxStarCount = 3;
+		Boot();
+
+		ActiveComponent.Model.GameResultsCalculated.Invoke(new GameResults { IsWin = true, Score = 1 });
+		EngineLoop.RunFrames(2);
+		Assert.False(DialogsPlaying);
+
+		ActiveComponent.Model.GameResultsCalculated.Invoke(new GameResults { IsWin = true, Score = 3 });
 		EngineLoop.RunFrames(2);
 		Assert.True(DialogsPlaying);
 	}

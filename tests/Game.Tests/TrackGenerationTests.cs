@@ -112,6 +112,21 @@ public class TrackGenerationTests : GameTest
 	}
 
 	[Fact]
+	public void SlotsSkipABendButNeverIntoTheEndZone()
+	{
+		var pipe = RacingScene.CreatePipe(31);
+		var spline = pipe.Spline;
+		// Bent from the middle to just inside the end zone: a slot past the middle has no flat point before the end zone.
+		foreach (var point in spline.Points)
+			if (point.T >= 0.5f && point.T < 0.97f)
+				point.Angle = 10;
+		var p = RacingScene.Params();
+		var c = CreateGenerator().Generate(p, new RacingParams(), RacingScene.Distribution(), pipe);
+
+		Assert.InRange(c.Items.Last().RacingObject.T * spline.Length, p.StartZoneLength, spline.Length / 2);
+	}
+
+	[Fact]
 	public void EveryLevelsDistributionFillsTracksOfAnyLengthToPlan()
 	{
 		var data = Program.LoadStaticData();

@@ -185,6 +185,11 @@ namespace App.Controllers
 					}
 					
 					yield return StartCoroutine(Wait(_staticData.Settings.DialogSoundsBreakLength));
+					
+					if (_isInterrupted == true)
+					{
+						break;
+					}
 				}
 			}
 			

@@ -1056,13 +1056,6 @@ namespace App.Controllers
                 {
                     var item = _container.Items[i];
                     _pipeObjects.Add(item.PipeObject);
-                    
-                    // Only the first _openObjectsCount items in container order start active; the
-                    // rest are turned on as the player advances.
-                    if (i >= _openObjectsCount)
-                    {
-                        item.PipeObject.gameObject.SetActive(false);
-                    }
                 }
                 // Sorting by T lets TryShiftPipeObject walk objects in track order; the check
                 // below only logs if that order is broken.
@@ -1078,6 +1071,13 @@ namespace App.Controllers
                     }
                     return 0;
                 });
+
+                // Only the first _openObjectsCount objects in track order start active; the rest
+                // are turned on as the player advances.
+                for (int i = _openObjectsCount; i < _pipeObjects.Count; i++)
+                {
+                    _pipeObjects[i].gameObject.SetActive(false);
+                }
 
                 if (_pipeObjects.Count > 0)
                 {

@@ -217,14 +217,17 @@ namespace App.Controllers
 
                 var p = _spline.GetPointFromCache(t);
                 // Slots go only on flat parts: the position advances by delta until the point is
-                // flat. times counts these skips for the log.
-                while (!_spline.IsFlatPart(p.Angle))
+                // flat, and no slot is placed if that reaches the end zone. times counts these
+                // skips for the log.
+                while (!_spline.IsFlatPart(p.Angle) && currentSplineLen < splineLen - endZone)
                 {
                     times++;
                     currentSplineLen += delta;
                     t = currentSplineLen / splineLen;
                     p = _spline.GetPointFromCache(t);
                 }
+
+                if (currentSplineLen >= splineLen - endZone) break;
 
 
                 var obj = new RacingObject {Type = RacingObjectType.None, T = t};

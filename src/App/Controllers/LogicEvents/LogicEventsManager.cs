@@ -1,4 +1,5 @@
 using App.Data;
+using App.Models;
 using Unity.Components.Logs;
 using System.Collections.Generic;
 using UnityEngine;
@@ -114,12 +115,14 @@ namespace App.Controllers.LogicEvents
             _model.StateChanged.AddListener(ScenarioStateChanged);
             _model.PlayerTimeChanged.AddListener(TimeChanged);
             _model.ScoreValueChanged.AddListener(ScoreChanged);
+            _model.GameResultsCalculated.AddListener(StarsCountChanged);
 
             _subscribed = true;
         }
 
-        private void StarsCountChanged()
+        private void StarsCountChanged(GameResults result)
         {
+            _starsCount = result.Score;
             TryToExecuteEvents();
         }
 
@@ -209,6 +212,10 @@ namespace App.Controllers.LogicEvents
         {
             if (_subscribed)
             {
+                _model.StateChanged.RemoveListener(ScenarioStateChanged);
+                _model.PlayerTimeChanged.RemoveListener(TimeChanged);
+                _model.ScoreValueChanged.RemoveListener(ScoreChanged);
+                _model.GameResultsCalculated.RemoveListener(StarsCountChanged);
                 _subscribed = false;
             }
         }

@@ -217,7 +217,7 @@ namespace App.Controllers.Meta
                     var head = OVRSwitcher.GetHead();
                     // Rotation is i times 10 degrees per second about the head's own up axis, so
                     // the sign of the input sets the direction.
-                    head.Rotate(head.up, Time.deltaTime * _rotationSpeed * i);
+                    head.Rotate(Vector3.up, Time.deltaTime * _rotationSpeed * i);
                 }
             }
         }

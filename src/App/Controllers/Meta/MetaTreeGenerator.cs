@@ -116,6 +116,10 @@ namespace App.Controllers.Meta
                 foreach(var removeNode in removeNodes)
                 {
                     row.Remove(removeNode);
+                    foreach(var b in removeNode.Next)
+                    {
+                        b.Destination.FromOthers.Remove(b);
+                    }
                 }
 
                 tree.RecentlyRemoved.AddRange(removeNodes);                

@@ -10,13 +10,14 @@ namespace App.Controllers.Racing
 		public int TotalBonuses;
 
 		/// <summary>
-		/// LogicItems is appended to without being cleared, so calling this twice duplicates its
-		/// entries while Items stays in step with the children.
+		/// Items and LogicItems are both refilled from the children, so they stay in step on every
+		/// call.
 		/// </summary>
 		public void FillFromChildren() {
 			RacingGameObject[] children = GetComponentsInChildren<RacingGameObject>();
 			Items.Clear();
 			Items.AddRange(children);
+			LogicItems.Clear();
 			foreach (var child in children) {
 				LogicItems.Add(child.RacingObject);
 			}

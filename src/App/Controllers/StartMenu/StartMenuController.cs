@@ -98,6 +98,7 @@ namespace App.Controllers.StartMenu
 
                 _message.CrossFadeAlpha(0, 0.5f, false);
                 yield return new WaitForSeconds(0.5f);
+                _message.enabled = false;
             }
 
             SoundProxy.StopIntro();
