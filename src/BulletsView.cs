@@ -108,6 +108,14 @@ public class BulletsView : MonoBehaviour
 			var        obj = item.Object;
 			var        target = item.Target;
 			
+			// A target destroyed in flight ends the effect: its object goes and it counts as finished.
+			if (target == null)
+			{
+				Destroy(obj.gameObject);
+				finished.Add(item);
+				continue;
+			}
+			
 			// Exact equality works because MoveTowards lands on the target once the remaining
 			// distance is within one step.
 			if (obj.position == target.position)
@@ -145,6 +153,13 @@ public class BulletsView : MonoBehaviour
 		{
 			var        obj = item.Object;
 			var        target = item.Target;
+			
+			if (target == null)
+			{
+				Destroy(obj.gameObject);
+				finished.Add(item);
+				continue;
+			}
 			
 			if (obj.position == target.position)
 			{

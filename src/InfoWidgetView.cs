@@ -70,7 +70,7 @@ public class InfoWidgetView : MonoBehaviour
 		{
 			// Step per frame is a share of the target, so both counters finish in about
 			// CountersFillingTime seconds whatever their size.
-			_sv = UnityUtils.MoveTowards(_sv, SecondValue, Mathf.RoundToInt(Time.deltaTime * SecondValue / CountersFillingTime));
+			_sv = UnityUtils.MoveTowards(_sv, SecondValue, (long)System.Math.Round(Time.deltaTime * SecondValue / CountersFillingTime));
 			_fv = Mathf.MoveTowards(_fv, FirstValue, Time.deltaTime * FirstValue / CountersFillingTime);
 			FormattedText.text = string.Format(_pattern, Mathf.RoundToInt(_fv), _sv);
 			if (_sv == SecondValue && Mathf.RoundToInt(_fv) == FirstValue)

@@ -105,7 +105,7 @@ public class TargetedUI : ActiveComponent
 
     private void OnActivationStarted(TriggeredTarget sender)
     {
-        if (_element == null && _element != null)
+        if (_element != null)
             ExecuteEvents.Execute<IPointerEnterHandler>(gameObject, _pointer, ExecuteEvents.pointerEnterHandler);
     }
 

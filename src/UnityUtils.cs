@@ -74,7 +74,7 @@ public static class UnityUtils
 	/// <summary>
 	/// Mathf.MoveTowards for long values.
 	/// </summary>
-	public static long MoveTowards(long current, long target, int maxDelta)
+	public static long MoveTowards(long current, long target, long maxDelta)
 	{
 		if (System.Math.Abs(target - current) <= maxDelta)
 		{

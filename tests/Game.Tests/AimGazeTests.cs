@@ -1,4 +1,6 @@
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -27,5 +29,29 @@ public class AimGazeTests : GameTest
 
 		EngineLoop.RunSeconds(0.5f);
 		Assert.True(target.IsActivated);
+	}
+
+	/// <summary>A button's hover state, as the pointer events set it.</summary>
+	public class Hover : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
+	{
+		public bool Over;
+		public void OnPointerEnter(PointerEventData eventData) { Over = true; }
+		public void OnPointerExit(PointerEventData eventData) { Over = false; }
+	}
+
+	[Fact]
+	public void GazeOnAButtonHoversItUntilTheAimLeaves()
+	{
+		EngineLoop.CreateMainCamera();
+		var button = new GameObject("button").AddComponent<Button>();
+		var hover = button.gameObject.AddComponent<Hover>();
+		var ui = button.gameObject.AddComponent<TargetedUI>();
+		EngineLoop.Frame();
+
+		ui.Target.AimTrigger.Activate();
+		EngineLoop.RunSeconds(0.5f);
+		Assert.True(hover.Over);
+		ui.Target.AimTrigger.Deactivate();
+		Assert.False(hover.Over);
 	}
 }

@@ -48,4 +48,20 @@ public class AnimationHelpersTests : GameTest
 		Assert.Equal("40%" + widget.SecondValue, widget.FormattedText.text);
 		Assert.Equal(State("idle"), animator.GetCurrentAnimatorStateInfo(0).nameHash);
 	}
+
+	[Fact]
+	public void WidgetCountsItsDefaultSecondValueUpInTimeThroughLongFrames()
+	{
+		EngineLoop.FrameStep = 0.1f;
+		var widget = new GameObject("info").AddComponent<InfoWidgetView>();
+		widget.Text = new GameObject("label").AddComponent<Text>();
+		widget.FormattedText = new GameObject("numbers").AddComponent<Text>();
+		widget.FormattedText.text = "{1}";
+		widget.Image = new GameObject("icon").AddComponent<Image>();
+		widget.Image.gameObject.AddComponent<Animator>();
+
+		// A pattern char is typed, then the counter runs CountersFillingTime (3 s) in 0.1 s frames.
+		EngineLoop.RunSeconds(3.5f);
+		Assert.Equal(widget.SecondValue.ToString(), widget.FormattedText.text);
+	}
 }

@@ -65,6 +65,24 @@ public class RacingEffectsTests : GameTest
 	}
 
 	[Fact]
+	public void ShotsAndChargesAtATargetDestroyedInFlightAreDroppedAndFinish()
+	{
+		var view = RacingScene.Add<BulletsView>("bullets");
+		view.Charge = RacingScene.Add<Transform>("charge", RacingScene.Prefabs()).gameObject;
+		var target = Target(new Vector3(0, 0, 100), 8);
+		EngineLoop.Frame();
+
+		view.DrawShot(target, t => _arrived.Add("shot"));
+		view.DrawCharge(view.transform, target, t => _arrived.Add("charge"));
+		var flying = GameObject.Find("__BulletsBase__").transform.Cast<Transform>().ToList();
+		EngineLoop.RunSeconds(0.2f);
+		Object.Destroy(target.gameObject);
+		EngineLoop.RunSeconds(0.1f);
+		Assert.Equal(new[] { "charge", "shot" }, _arrived.OrderBy(s => s));
+		Assert.All(flying, fx => Assert.True(fx == null));
+	}
+
+	[Fact]
 	public void SlowMoProjectileReachesNearAndFarTargetsInItsTimeAndExplodes()
 	{
 		EngineLoop.Assets["racing/explosion"] = RacingScene.Add<Animator>("explosion", RacingScene.Prefabs()).gameObject;
