@@ -40,7 +40,7 @@ public class AimWatcher : MonoBehaviour
       var dist = Vector3.Distance(transform.position, hit.collider.transform.position);
       var watchAble = hit.collider.gameObject.GetComponent<AimTrigger>();
 
-      if (watchAble != _currentTarget && _currentTarget != null)
+      if (_currentTarget != null && (watchAble != _currentTarget || !watchAble.enabled))
       {
         _currentTarget.Deactivate();
       }

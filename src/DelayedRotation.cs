@@ -37,6 +37,8 @@ public class DelayedRotation : MonoBehaviour
         if (RotationInitiator == null)
         {
             Unity.Components.Logs.Log.Debug("RotationInitiator not found, DelayedRotation disabled.");
+            // Destroy waits for the frame's end, so Update is stopped now.
+            enabled = false;
             Destroy(this);
             return;
         }
@@ -181,6 +183,8 @@ public class DelayedRotation : MonoBehaviour
 
     private void OnDrawGizmos()
     {
+        if (LLMarker == null || RTMarker == null || RotationInitiator == null)
+            return;
         var ll = LLMarker.position;
         var rt = RTMarker.position;
         var lt = new Vector3(ll.x, rt.y, ll.z);

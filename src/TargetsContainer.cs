@@ -87,11 +87,14 @@ public class TargetsContainer : MonoBehaviour
     foreach (var target in res)
     {
 
-      // A "Default" target overwrites a random chosen slot, so it is always kept; that can evict
-      // an earlier pick, which is then destroyed if not yet passed.
+      // A "Default" target overwrites a random chosen slot (or is added when none was chosen), so
+      // it is always kept; that can evict an earlier pick, which is then destroyed if not yet passed.
       if (target.name.Contains("Default"))
       {
-        toInit[Random.Range(0, toInit.Count)] = target;
+        if (toInit.Count == 0)
+          toInit.Add(target);
+        else
+          toInit[Random.Range(0, toInit.Count)] = target;
       }
 
       if (!toInit.Contains(target))
