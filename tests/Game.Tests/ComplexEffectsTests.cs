@@ -104,4 +104,23 @@ public class ComplexEffectsTests : GameTest
 		Assert.Equal(0, _howToDone);
 		Assert.False(carousel.activeSelf);
 	}
+
+	[Fact]
+	public void ANewSlideListPlayedOverARunningOneReplacesIt()
+	{
+		var vm = new ViewModel();
+		vm.CarouselItemDrawed.AddListener(_drawn.Add);
+		var go = new GameObject("player");
+		var player = go.AddComponent<CarouselPlayer>();
+		player.Init(go.AddComponent<Image>(), new GameObject("fake").AddComponent<Image>(), new GameObject("text").AddComponent<Text>(),
+			new GameObject("back").AddComponent<Image>(), vm, null, () => _howToDone++);
+
+		player.Play(new[] { "a", "b", "c" }, true, false);
+		EngineLoop.RunSeconds(0.1f);
+		player.Play(new[] { "x", "y" }, true, false);
+		EngineLoop.RunSeconds(2);
+
+		Assert.Equal(new[] { "a", "x", "y" }, _drawn);
+		Assert.Equal(1, _howToDone);
+	}
 }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using App.Controllers;
+using App.Controllers.Meta;
 using App.Data;
 using App.Models;
 using App.Views.Meta;
@@ -149,5 +150,34 @@ public class MetaMapDrawTests : GameTest
 		roads = RoadsInto(view, nucleus);
 		Assert.Equal(nucleus.Node.FromOthers.Count, roads.Count);
 		Assert.All(roads, l => Assert.Equal("medium", l.GetComponent<MeshRenderer>().sharedMaterial.name));
+	}
+
+	[Fact]
+	public void WithoutAnOvertipAClickedNodeIsHeldStillWithoutAnError()
+	{
+		MetaTreeTests.StartGame(Complexity.Medium, out var m, out var vm);
+		MetaTreeTests.BuildMap();
+		MetaTreeTests.StartMap();
+		var next = vm.Nodes[m.MetaModel.Tree.NextFromRootNodes[0]];
+
+		EngineLoop.Send(next.gameObject, "OnMouseDown");
+		Assert.True(next.MovementBlocked);
+		Assert.DoesNotContain(Logs, l => l.StartsWith("Exception") || l.StartsWith("Error"));
+	}
+
+	[Fact]
+	public void ARootPastRowsThatStillHoldNodesWithoutViewsIsLaidOutFromItsOwnRow()
+	{
+		MetaTreeTests.StartGame(Complexity.Medium, out var m, out var vm);
+		var tree = MetaTreeTests.GrowTree(m);
+		MetaTreeGenerator.UpdateRootNode(tree, tree.Rows[1][0]);
+		var view = MetaTreeTests.BuildMap();
+		view.Init(tree);
+		view.Disable();
+		view.Enable();
+
+		view.Redraw();
+		Assert.Equal(0, vm.Nodes[tree.RootNode].NodePosition.EffectiveLineIndex);
+		Assert.Equal(1, vm.Nodes[tree.Rows[2][0]].NodePosition.EffectiveLineIndex);
 	}
 }

@@ -123,4 +123,28 @@ public class NodeChoiceTests : GameTest
 		Assert.Equal(new StateController[] { meta }, _done);
 		Assert.DoesNotContain(Logs, l => l.StartsWith("Exception") || l.StartsWith("Error"));
 	}
+
+	[Fact]
+	public void ANodePickedWhileAnItemFadesShowsItsFirstItemAndAFoggedOneItsUnknownItems()
+	{
+		OpenMap(out var m, out var vm, out var overtip);
+		var tree = m.MetaModel.Tree;
+		var slots = new[] { "ItemDesc1", "ItemDesc2" }.Select(n => overtip.transform.Find(n).GetComponent<Text>()).ToArray();
+		var next = tree.NextFromRootNodes.Single();
+		var far = tree.Rows[2][0];
+
+		EngineLoop.Send(vm.Nodes[far].gameObject, "OnMouseDown");
+		EngineLoop.RunSeconds(0.5f);
+		EngineLoop.Send(vm.Nodes[next].gameObject, "OnMouseDown");
+		EngineLoop.RunSeconds(1.2f);
+		Assert.Equal(Logic.GetFormattedDescriptionGame(next.MetaObject.Data.Items[0], m), slots[0].text + slots[1].text);
+
+		// The next item is fading in when a fogged node, whose items are unknown, is picked.
+		EngineLoop.RunSeconds(2.3f);
+		far.MetaObject.WithFog = true;
+		EngineLoop.Send(vm.Nodes[far].gameObject, "OnMouseDown");
+		EngineLoop.RunSeconds(1.5f);
+		Assert.Equal("Unknown", overtip.transform.Find("Name").GetComponent<Text>().text);
+		Assert.DoesNotContain(Logs, l => l.StartsWith("Exception") || l.StartsWith("Error"));
+	}
 }

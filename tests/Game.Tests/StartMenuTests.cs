@@ -19,6 +19,11 @@ public class StartMenuTests : GameTest
 		_selections++;
 	}
 
+	void OnMenuSelected(Complexity c)
+	{
+		_selections++;
+	}
+
 	/// <summary>A stand-in for a cut-scene prefab: an animated root, with a renderer at the given child path.</summary>
 	static void CutScenePrefab(string path, params string[] rendererPath)
 	{
@@ -88,5 +93,17 @@ public class StartMenuTests : GameTest
 		EngineLoop.RunSeconds(1);
 		Assert.Equal(ScenarioState.MetaStrategy, model.State);
 		Assert.False(menu.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void AMenuRedrawnAgainRaisesOneSelectionPerPress()
+	{
+		BootScene.ToStartMenu();
+		var menu = BootScene.Get<StartMenuView>("DifficultyScreen");
+		menu.Selected.AddListener(OnMenuSelected);
+
+		menu.Redraw();
+		Click("DifficultyScreen/EasyButton");
+		Assert.Equal(1, _selections);
 	}
 }

@@ -52,6 +52,8 @@ namespace App.Views
                 _activeImage.enabled = false;
             }
             _fakeImage.enabled = false;
+            // A list still cycling is stopped first, so only one Show loop runs on the shared index.
+            StopAllCoroutines();
             StartCoroutine(Show());
         }
         
@@ -93,8 +95,8 @@ namespace App.Views
         
         public IEnumerator Show()
         {
-            // Runs until this component is disabled or a non-cycled list ends; an empty list fails
-            // on the first read.
+            // Runs until this component is disabled, a non-cycled list ends or Play starts another
+            // list; an empty list fails on the first read.
             while (enabled) {
                 var item = _items[_index];
                 yield return StartCoroutine(ChangeItem(GetSprite(item))); 

@@ -64,7 +64,7 @@ namespace App.Views
             _model.ItemAddedEvent.AddListener(OnItemAdded);
 
             _screenEffect = new[] { _screenEffectMain, _screenEffectR, _screenEffectL };
-            _camera = new[] {_cameraMain, _cameraL, _cameraMain};
+            _camera = new[] {_cameraMain, _cameraL, _cameraR};
         }
 
         /// <summary>

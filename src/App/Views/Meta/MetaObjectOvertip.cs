@@ -236,6 +236,8 @@ namespace App.Views.Meta
 
 		private void Redraw()
 		{
+			// An item switch still fading belongs to the old list, so it is stopped.
+			StopAllCoroutines();
 			if (_node == null)
 			{
 				_name.text = string.Empty;

@@ -389,8 +389,11 @@ namespace App.Views.Meta
                     }
                     s.MovementBlocked = true;
                     _lastSelected = s;
-                    _overtip.UpdateData(s);
-                    _overtip.Enable();
+                    if (_overtip != null)
+                    {
+                        _overtip.UpdateData(s);
+                        _overtip.Enable();
+                    }
                 }
                 else
                 {
@@ -416,7 +419,8 @@ namespace App.Views.Meta
                 for (int j = 0; j < currentRow.Count; j++)
                 {
                     var node = currentRow[j];
-                    if (ActiveComponent._viewModel.Nodes[node] != null)
+                    NodeView rowNodeView;
+                    if (ActiveComponent._viewModel.Nodes.TryGetValue(node, out rowNodeView) && rowNodeView != null)
                     {
                         rowSize++;
                     }
@@ -427,7 +431,8 @@ namespace App.Views.Meta
                     for (int j = 0; j < currentRow.Count; j++)
                     {
                         var node = currentRow[j];
-                        var nodeView = ActiveComponent._viewModel.Nodes[node];
+                        NodeView nodeView;
+                        ActiveComponent._viewModel.Nodes.TryGetValue(node, out nodeView);
                         if (nodeView != null && !nodeView.FixedNode)
                         {
                             FillOffsets(nodeView);

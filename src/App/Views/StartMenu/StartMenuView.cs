@@ -91,6 +91,7 @@ namespace App.Views.StartMenu
             if (Logic.IsComplexityAvailable(_model, Complexity.Extreme, _staticData))
             {
                 ExtremeRadioOn.EnableUI();
+                ExtremeRadioOn.OnActivated.RemoveListener(OnExtremePress);
                 ExtremeRadioOn.OnActivated.AddListener(OnExtremePress);
             }
             else
@@ -100,6 +101,7 @@ namespace App.Views.StartMenu
             if (Logic.IsComplexityAvailable(_model, Complexity.Hard, _staticData))
             {
                 HardRadioOn.EnableUI();
+                HardRadioOn.OnActivated.RemoveListener(OnHardPress);
                 HardRadioOn.OnActivated.AddListener(OnHardPress);
             }
             else
@@ -109,6 +111,7 @@ namespace App.Views.StartMenu
             if (Logic.IsComplexityAvailable(_model, Complexity.Medium, _staticData))
             {
                 MediumRadioOn.EnableUI();
+                MediumRadioOn.OnActivated.RemoveListener(OnMediumPress);
                 MediumRadioOn.OnActivated.AddListener(OnMediumPress);
             }
             else
@@ -118,6 +121,7 @@ namespace App.Views.StartMenu
             if (Logic.IsComplexityAvailable(_model, Complexity.Easy, _staticData))
             {
                 EasyRadioOn.EnableUI();
+                EasyRadioOn.OnActivated.RemoveListener(OnEasyPress);
                 EasyRadioOn.OnActivated.AddListener(OnEasyPress);
             }
             else
