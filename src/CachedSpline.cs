@@ -195,7 +195,7 @@ public class CachedSpline : MonoBehaviour
 	{
 		_spline = spline;		
 		
-		float startTime = Time.time;
+		float startTime = Time.realtimeSinceStartup;
 
 		float t = 0;
 		_lastT = -1;
@@ -247,7 +247,7 @@ public class CachedSpline : MonoBehaviour
 			_points[i].T = step * i;
 		}
 
-		float time = (Time.time - startTime);
+		float time = (Time.realtimeSinceStartup - startTime) * 1000f;
 		Log.Debug("{0} points generated in {1} ms", _points.Count, time); 
 	}
 

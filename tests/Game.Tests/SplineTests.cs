@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -58,5 +59,44 @@ public class SplineTests : GameTest
 		}
 		var last = cached.Points[cached.Points.Count - 1].position;
 		Assert.True(Vector3.Distance(last, new Vector3(20, 0, 20)) < 2.5f);
+	}
+
+	static Utils.Splines.Spline Widget(bool closed, params Vector3[] nodes)
+	{
+		var root = new GameObject("spline");
+		foreach (var p in nodes)
+			RacingScene.Add<Transform>("node", root.transform).position = p;
+		var widget = root.AddComponent<SplineWidget>();
+		widget.Closed = closed;
+		return widget.Spline;
+	}
+
+	[Fact]
+	public void UniformRetessellatesABuiltCurveOnceOpenOrClosed()
+	{
+		foreach (bool closed in new[] { false, true })
+		{
+			var spline = Widget(closed, new Vector3(0, 0, 0), new Vector3(20, 0, 0), new Vector3(20, 0, 20), new Vector3(0, 0, 20));
+			spline.Uniform(0.001f, 5f);
+
+			int segments = closed ? spline.Nodes.Count : spline.Nodes.Count - 1;
+			Assert.Equal(segments * (spline.Division + 1), spline.Cache.Count);
+			Assert.Equal(spline.Nodes[0].position, spline.Cache[0].position);
+			var end = closed ? spline.Nodes[0] : spline.Nodes[spline.Nodes.Count - 1];
+			Assert.True(Vector3.Distance(end.position, spline.Cache[spline.Cache.Count - 1].position) < 1e-3f);
+			// A closed curve does not repeat its start as a last node.
+			Assert.DoesNotContain(spline.Nodes.Skip(1), n => n.position == spline.Nodes[0].position);
+		}
+	}
+
+	[Fact]
+	public void ARemovedPointStaysOutWhenAPointIsAdded()
+	{
+		var spline = Widget(false, new Vector3(0, 0, 0), new Vector3(10, 0, 0), new Vector3(20, 0, 0));
+
+		spline.RemovePoint(1);
+		spline.AddPoint(new Vector3(30, 0, 0));
+
+		Assert.Equal(new[] { 0f, 20f, 30f }, spline.Nodes.Select(n => n.position.x));
 	}
 }

@@ -39,9 +39,10 @@ namespace Utils.Splines
             // draws nothing.
             for (int i = 0; i < curve.Count - 1; i++)
             {
-                // Speed maps to the red channel, so a speed of 100 gives 0.5 and 200 gives 1.
+                // Speed maps to the red channel, so a speed of 100 gives 0.5 and 200 gives 1; the
+                // other channels keep the caller's color.
                 float velocity = curve[i].velocity / 200;
-                GL.Color(new Color(velocity, 0, 0, 1));
+                GL.Color(new Color(velocity, color.g, color.b, color.a));
                 Gizmos.DrawLine(curve[i].position, curve[i].position + curve[i].tangent);
                 GL.Vertex(curve[i].position);
                 GL.Vertex(curve[i+1].position);

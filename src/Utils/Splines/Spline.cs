@@ -75,7 +75,7 @@ namespace Utils.Splines
             nodes.Add(prevPoint);
 
             // Float accumulation of `step` can skip t = 1 exactly, which is why the end point is
-            // added separately below.
+            // added separately below. A closed curve ends at its first node, which is already kept.
             for (float i = 0; i <= 1; i += step)
             {
                 Vector3 point = GetPositionAt(i);
@@ -90,7 +90,7 @@ namespace Utils.Splines
 
             Vector3 finalPoint = GetPositionAt(1);
 
-            if (prevPoint != finalPoint)
+            if (!_closed && prevPoint != finalPoint)
             {
                 nodes.Add(finalPoint);
             }
@@ -104,7 +104,7 @@ namespace Utils.Splines
             
             _nodes.Clear();
 
-            Rebuild();
+            RebuildCurve();
             
             // Each AddPoint re-reads the parent's children. DestroyImmediate has already removed
             // the old nodes, so only the new ones are listed.
@@ -113,7 +113,7 @@ namespace Utils.Splines
                 AddPoint(pos);
             }
 
-            Rebuild();
+            RebuildCurve();
         }
 
         public void AddPoint()
@@ -148,6 +148,7 @@ namespace Utils.Splines
 
         public void RemovePoint(int index)
         {
+            Object.DestroyImmediate(_nodes[index].gameObject);
             _nodes.RemoveAt(index);
         }
 
@@ -197,7 +198,7 @@ namespace Utils.Splines
 
         public Vector3 GetVelocityAt(float t)
         {
-            if (_nodes.Count <= 2) return Vector3.zero;
+            if (_nodes.Count < 2) return Vector3.zero;
             
             // Clamping keeps the section index below Count - 1, so t = 1 never points past the
             // last node. With 5 nodes, t = 0.6 gives 2.4: section 2→3 at local 0.4.
@@ -257,16 +258,16 @@ namespace Utils.Splines
         {
             Vector3 tangent = GetTangentAt(t);
             // A tangent nearly parallel to worldUp would make the cross product near zero.
-            // Instead, a perpendicular is built from the tangent's absolute components, pivoting
-            // on its smallest one.
+            // Instead, a unit perpendicular is built from the tangent's components, pivoting on
+            // its smallest absolute one.
             if (Mathf.Abs(Vector3.Dot(tangent, worldUp)) > 0.99f)
             {
                 Vector3 absTangent = new Vector3(Mathf.Abs(tangent.x), Mathf.Abs(tangent.y), Mathf.Abs(tangent.z));
                 if (absTangent.x <= absTangent.y && absTangent.x <= absTangent.z)
-                    return new Vector3(0, -absTangent.z, absTangent.y);
+                    return new Vector3(0, -tangent.z, tangent.y).normalized;
                 if (absTangent.y <= absTangent.x && absTangent.y <= absTangent.z)
-                    return new Vector3(-absTangent.z, 0, absTangent.x);
-                return new Vector3(-absTangent.y, absTangent.x, 0);
+                    return new Vector3(-tangent.z, 0, tangent.x).normalized;
+                return new Vector3(-tangent.y, tangent.x, 0).normalized;
             }
             return Vector3.Cross(tangent, worldUp).normalized;
         }
