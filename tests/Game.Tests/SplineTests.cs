@@ -72,6 +72,16 @@ public class SplineTests : GameTest
 	}
 
 	[Fact]
+	public void LengthSumsTheDistancesOfEveryNodeOpenOrClosed()
+	{
+		var cached = Bake(new Vector3(0, 0, 0), new Vector3(10, 0, 0), new Vector3(20, 0, 0), new Vector3(30, 0, 0));
+
+		// The racing generator and the racers turn a distance into T by dividing by Length.
+		Assert.Equal(30f, cached.Length, 3);
+		Assert.Equal(80f, Widget(true, new Vector3(0, 0, 0), new Vector3(20, 0, 0), new Vector3(20, 0, 20), new Vector3(0, 0, 20)).Length, 3);
+	}
+
+	[Fact]
 	public void UniformRetessellatesABuiltCurveOnceOpenOrClosed()
 	{
 		foreach (bool closed in new[] { false, true })

@@ -305,7 +305,7 @@ namespace Utils.Splines
         {
             int sectionsCount = _nodes.Count - 1;
 
-            _length = 1;
+            _length = 0;
 
             int previousSection;
             int previous;
@@ -342,6 +342,11 @@ namespace Utils.Splines
                 
                 _cache.AddRange(CalculateSplineSegment(_nodes[previousSection].position, _nodes[previous].position, _nodes[next].position, _nodes[nextSection].position, type));
             }
+
+            if (prevNode != null)
+            {
+                _length += Vector3.Distance(prevNode.position, _nodes[sectionsCount].position);
+            }
         }
         
         /// <summary>
@@ -357,12 +362,16 @@ namespace Utils.Splines
             int nextStep;
             int nextSection;
 
+            _length = 0;
+
             for (int i = 0; i < sectionsCount + 1; i++)  
             {
                 tesselatedStep = i;
                 tesselatedSectionIndex = GetCycledIndex(i - 1, sectionsCount);
                 nextStep = GetCycledIndex(i + 1, sectionsCount);
                 nextSection = GetCycledIndex(i + 2, sectionsCount);
+
+                _length += Vector3.Distance(_nodes[tesselatedStep].position, _nodes[nextStep].position);
 
                 _cache.AddRange(CalculateSplineSegment(_nodes[tesselatedSectionIndex].position, _nodes[tesselatedStep].position, _nodes[nextStep].position, _nodes[nextSection].position, SplineSegmentType.Middle));
             }
