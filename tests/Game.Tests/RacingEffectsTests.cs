@@ -19,6 +19,19 @@ public class RacingEffectsTests : GameTest
 		return target.transform;
 	}
 
+	/// <summary>A shot and a charge from a bullets view at a target 100 ahead; gives the effects in flight.</summary>
+	List<Transform> Fire(out BulletsView view, out Transform target)
+	{
+		view = RacingScene.Add<BulletsView>("bullets");
+		view.Charge = RacingScene.Add<Transform>("charge", RacingScene.Prefabs()).gameObject;
+		target = Target(new Vector3(0, 0, 100), 8);
+		EngineLoop.Frame();
+
+		view.DrawShot(target, t => _arrived.Add("shot"));
+		view.DrawCharge(view.transform, target, t => _arrived.Add("charge"));
+		return GameObject.Find("__BulletsBase__").transform.Cast<Transform>().ToList();
+	}
+
 	[Fact]
 	public void ShotsFlyToTheTargetAndOrbitItChargesFadeAndTheCounterShowsShots()
 	{
@@ -35,14 +48,7 @@ public class RacingEffectsTests : GameTest
 		shots.Show();
 		Assert.True(counter.activeSelf);
 
-		var view = RacingScene.Add<BulletsView>("bullets");
-		view.Charge = RacingScene.Add<Transform>("charge", RacingScene.Prefabs()).gameObject;
-		var target = Target(new Vector3(0, 0, 100), 8);
-		EngineLoop.Frame();
-
-		view.DrawShot(target, t => _arrived.Add("shot"));
-		view.DrawCharge(view.transform, target, t => _arrived.Add("charge"));
-		var flying = GameObject.Find("__BulletsBase__").transform.Cast<Transform>().ToList();
+		var flying = Fire(out var view, out var target);
 		Assert.Equal(view.MinBulletsPerShot + view.MinChargesPerShot, flying.Count);
 		EngineLoop.RunSeconds(0.4f);
 		Assert.Empty(_arrived);
@@ -67,14 +73,7 @@ public class RacingEffectsTests : GameTest
 	[Fact]
 	public void ShotsAndChargesAtATargetDestroyedInFlightAreDroppedAndFinish()
 	{
-		var view = RacingScene.Add<BulletsView>("bullets");
-		view.Charge = RacingScene.Add<Transform>("charge", RacingScene.Prefabs()).gameObject;
-		var target = Target(new Vector3(0, 0, 100), 8);
-		EngineLoop.Frame();
-
-		view.DrawShot(target, t => _arrived.Add("shot"));
-		view.DrawCharge(view.transform, target, t => _arrived.Add("charge"));
-		var flying = GameObject.Find("__BulletsBase__").transform.Cast<Transform>().ToList();
+		var flying = Fire(out _, out var target);
 		EngineLoop.RunSeconds(0.2f);
 		Object.Destroy(target.gameObject);
 		EngineLoop.RunSeconds(0.1f);

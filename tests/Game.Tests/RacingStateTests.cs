@@ -92,8 +92,8 @@ public class RacingStateTests : GameTest
 		Assert.Equal(progress, _racer.T / (1 - _racer.GetEndT()), 3);
 
 		_viewModel.RacingEndScreenSwitched.AddListener(on => _shown = on);
-		for (int i = 0; i < 60 && !_shown; i++)
-			EngineLoop.RunSeconds(1);
+		for (int i = 0; i < 600 && !_shown; i++)
+			EngineLoop.RunSeconds(0.1f);
 		Assert.True(_shown);
 		Assert.True(_endScreen.IsEnabled);
 		Assert.False(_viewModel.IsMovingOnRacing);
