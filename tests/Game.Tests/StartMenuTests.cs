@@ -19,11 +19,6 @@ public class StartMenuTests : GameTest
 		_selections++;
 	}
 
-	void OnMenuSelected(Complexity c)
-	{
-		_selections++;
-	}
-
 	/// <summary>A stand-in for a cut-scene prefab: an animated root, with a renderer at the given child path.</summary>
 	static void CutScenePrefab(string path, params string[] rendererPath)
 	{
@@ -100,7 +95,7 @@ public class StartMenuTests : GameTest
 	{
 		BootScene.ToStartMenu();
 		var menu = BootScene.Get<StartMenuView>("DifficultyScreen");
-		menu.Selected.AddListener(OnMenuSelected);
+		menu.Selected.AddListener(c => _selections++);
 
 		menu.Redraw();
 		Click("DifficultyScreen/EasyButton");
