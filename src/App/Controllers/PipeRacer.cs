@@ -235,9 +235,7 @@ namespace App.Controllers
 
         private float GetRadius()
         {
-            var rad = Radius;
-
-            return rad;
+            return Radius;
         }
 
         private Vector3 GetZeroBasedEuler(Vector3 original)
@@ -977,19 +975,19 @@ namespace App.Controllers
             }
             else
             {
-                float _remainingOutrunTime = GetOutrun(T, _fail.T);
+                float remainingOutrunTime = GetOutrun(T, _fail.T);
                 bool isSafeZone = _result.FailsCount < GenerationParams.SafeFailuresCount;
 
                 if (!_failIsInRetardZone)
                 {
                     //Стартует если Макс аутран не 0 и текущий аутран больше макс
                     _failIsInRetardZone = GenerationParams.MaxOutrunForRetardZone != 0
-                        && _remainingOutrunTime >= GenerationParams.MaxOutrunForRetardZone;
+                        && remainingOutrunTime >= GenerationParams.MaxOutrunForRetardZone;
                 }
                 else
                 {
                     //Заканчивается если текущий аутран меньше или равен минимальному
-                    if (_remainingOutrunTime <= GenerationParams.MinOutrunForRetardZone)
+                    if (remainingOutrunTime <= GenerationParams.MinOutrunForRetardZone)
                     {
                         _failIsInRetardZone = false;
                     }
@@ -999,7 +997,7 @@ namespace App.Controllers
 
                 // While fails are below the safe count and the wave is close, it never outpaces
                 // the player, so the player cannot be caught in the safe zone.
-                if (isSafeZone && _remainingOutrunTime < GenerationParams.SafeDistance)
+                if (isSafeZone && remainingOutrunTime < GenerationParams.SafeDistance)
                 {
                     if (!_criticalZoneTouched)
                     {
@@ -1026,24 +1024,24 @@ namespace App.Controllers
                 }
             }
 
-            float _timeForSlowing = 0f;
+            float timeForSlowing = 0f;
             // Any pending T bonus is paid out as extra simulated time, at most half the frame time
             // per frame, until used up.
             if (_failTBonus > 0)
             {
-                _timeForSlowing = time * _failTBonusAveragingTimeScale;
-                if (_timeForSlowing > _failTBonus)
+                timeForSlowing = time * _failTBonusAveragingTimeScale;
+                if (timeForSlowing > _failTBonus)
                 {
-                    _timeForSlowing = _failTBonus;
+                    timeForSlowing = _failTBonus;
                 }
-                _failTBonus -= _timeForSlowing;
+                _failTBonus -= timeForSlowing;
             }
 
-            _fail.UpdatePosition(time + _timeForSlowing);
+            _fail.UpdatePosition(time + timeForSlowing);
 
             foreach (var alert in _failAlerts)
             {
-                alert.UpdatePosition(time + _timeForSlowing);
+                alert.UpdatePosition(time + timeForSlowing);
             }
         }
 
