@@ -313,7 +313,7 @@ namespace App.Controllers
             }
 
             var projectileGo = SceneFactory.InstantiateOrPrimitive("Racing/projectile");
-            projectileGo.name = "projectile_spawned";
+            projectileGo.name = Projectile.SPAWNED_PROJECTILE_NAME;
             var projectile = Scene.GetOrCreate<Projectile>(projectileGo);
             projectile.ParentHashCode = robj.GetHashCode();
             projectile.Pipe = this.Pipe;

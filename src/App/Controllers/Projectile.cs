@@ -12,7 +12,7 @@ namespace App.Controllers
     /// </summary>
     public class Projectile : SinglePipeRacer
     {
-        public const string SPAWNED_ROJECTILE_NAME = "projectile_spawned";
+        public const string SPAWNED_PROJECTILE_NAME = "projectile_spawned";
         public const string PROJECTILE_NAME = "projectile";
 
         public Unity.Components.Events.WeakEvent<RacingGameObject, Projectile> AimReached =
