@@ -338,9 +338,9 @@ namespace App.Controllers
         {
             if (p.IsFinal)
             {
-                distr.TryGetValue(RacingObjectType.LinearBonus, out var linearList);
-                distr.TryGetValue(RacingObjectType.RadialBonus, out var radialsList);
-                var bonusesCount = linearList + radialsList;
+                distr.TryGetValue(RacingObjectType.LinearBonus, out var linearCount);
+                distr.TryGetValue(RacingObjectType.RadialBonus, out var radialCount);
+                var bonusesCount = linearCount + radialCount;
                 // Number of planned linear and radial bonuses that turn into gates in a final. The
                 // rest become speed bonuses. Example: 8 bonuses at 0.25 gives 2 gates and 6 speed
                 // bonuses.
@@ -443,7 +443,7 @@ namespace App.Controllers
         public static Dictionary<RacingObjectType, int> Distribute(ref List<RacingObject> objects, RacingObjectDistribution distr)
         {
             var objectsCount = objects.Count;
-            var factDistribution = GetFactDistriburion(objectsCount, distr);
+            var factDistribution = GetFactDistribution(objectsCount, distr);
             var result = GetDistributionByTypeRules(objectsCount, factDistribution);
             for (var i = 0; i < objects.Count; i++)
             {
@@ -458,7 +458,7 @@ namespace App.Controllers
         /// priority. Example for size 10: 0.25 gives 3, 0.5 gives 5, 0.3 gives min(2, 3) = 2.
         /// VirusGates and SpeedBonus must be present, because later steps index them directly.
         /// </summary>
-        public static Dictionary<RacingObjectType, int> GetFactDistriburion(int size, RacingObjectDistribution distr)
+        public static Dictionary<RacingObjectType, int> GetFactDistribution(int size, RacingObjectDistribution distr)
         {
             var result = new Dictionary<RacingObjectType, int>();
             var allocatedSpace = 0;
@@ -586,20 +586,20 @@ namespace App.Controllers
                 singleGates -= 1;
             }
 
-            var avaibeleIndices = new List<int>();
-            var avaibeleIndicesKeyHash = new List<int>();
+            var availableIndices = new List<int>();
+            var availableIndicesKeyHash = new List<int>();
             for (var i = 2; i < result.Length; i++)
             {
                 if (result[i] == RacingObjectType.None)
                 {
-                    // The list holds positions into avaibeleIndices, not slot indices. Neighbours
+                    // The list holds positions into availableIndices, not slot indices. Neighbours
                     // are adjacent positions, which may be separated in result by a speed pad.
-                    avaibeleIndicesKeyHash.Add(avaibeleIndices.Count);
-                    avaibeleIndices.Add(i);
+                    availableIndicesKeyHash.Add(availableIndices.Count);
+                    availableIndices.Add(i);
                 }
             }
 
-            var gates = new RacingObjectType[avaibeleIndices.Count];
+            var gates = new RacingObjectType[availableIndices.Count];
             var doubleGatesCount = randomGates + singleGates / 2;
 
             // Anchors are spread evenly over the free positions, with a step of at least 1.
@@ -614,7 +614,7 @@ namespace App.Controllers
                 var x = Mathf.RoundToInt(step * i);
 
                 doubleGatesIndices.Add(x);
-                avaibeleIndicesKeyHash.Remove(x);
+                availableIndicesKeyHash.Remove(x);
             }
 
             var singleGatesIndices = new List<int>();
@@ -629,17 +629,17 @@ namespace App.Controllers
                 // If neither is free, there is no partner.
                 var index2 = index + 1;
                 var ok = false;
-                ok = avaibeleIndicesKeyHash.Contains(index2);
+                ok = availableIndicesKeyHash.Contains(index2);
                 if (!ok)
                 {
                     index2 = index - 1;
-                    ok = avaibeleIndicesKeyHash.Contains(index2);
+                    ok = availableIndicesKeyHash.Contains(index2);
                 }
 
                 if (ok)
                 {
                     singleGatesIndices.Add(index2);
-                    avaibeleIndicesKeyHash.Remove(index2);
+                    availableIndicesKeyHash.Remove(index2);
                 }
             }
 
@@ -647,15 +647,15 @@ namespace App.Controllers
             var indicesCountToPlace = singleGatesIndices.Count + doubleGatesIndices.Count;
             // Throws if the remaining gates cannot fit or if more are placed than planned. The
             // loop below then fills the shortfall at random.
-            if (avaibeleIndicesKeyHash.Count < gatesCount - indicesCountToPlace || indicesCountToPlace > gatesCount)
+            if (availableIndicesKeyHash.Count < gatesCount - indicesCountToPlace || indicesCountToPlace > gatesCount)
             {
                 throw new InvalidOperationException("distribution failed after second check");
             }
 
-            while (indicesCountToPlace < gatesCount && avaibeleIndicesKeyHash.Count > 0)
+            while (indicesCountToPlace < gatesCount && availableIndicesKeyHash.Count > 0)
             {
-                var indexToPlace = avaibeleIndicesKeyHash.GetRandomItem();
-                avaibeleIndicesKeyHash.Remove(indexToPlace);
+                var indexToPlace = availableIndicesKeyHash.GetRandomItem();
+                availableIndicesKeyHash.Remove(indexToPlace);
                 singleGatesIndices.Add(indexToPlace);
                 indicesCountToPlace++;
             }
@@ -673,7 +673,7 @@ namespace App.Controllers
             var factGatesCount = 0;
             for (var i = 0; i < gates.Length; i++)
             {
-                result[avaibeleIndices[i]] = gates[i];
+                result[availableIndices[i]] = gates[i];
                 if (gates[i] == RacingObjectType.VirusGates) factGatesCount++;
             }
 
@@ -691,17 +691,17 @@ namespace App.Controllers
         private static void SetSpeedPads(ref RacingObjectType[] result,
             Dictionary<RacingObjectType, int> distribution)
         {
-            var totalPlayersCount = distribution[RacingObjectType.SpeedBonus];
-            var randomPlayersCount = Mathf.FloorToInt(totalPlayersCount * 0.33f);
-            var singlePlayerCount = totalPlayersCount - randomPlayersCount;
+            var totalPadsCount = distribution[RacingObjectType.SpeedBonus];
+            var randomPadsCount = Mathf.FloorToInt(totalPadsCount * 0.33f);
+            var singlePadsCount = totalPadsCount - randomPadsCount;
 
-            if (singlePlayerCount % 2 != 0)
+            if (singlePadsCount % 2 != 0)
             {
-                randomPlayersCount += 1;
-                singlePlayerCount -= 1;
+                randomPadsCount += 1;
+                singlePadsCount -= 1;
             }
 
-            var createPairsCount = randomPlayersCount + singlePlayerCount / 2;
+            var createPairsCount = randomPadsCount + singlePadsCount / 2;
             var step = ((float) result.Length / createPairsCount);
 
             float lastIndex = Random.value < 0.5 ? 0 : 1;
@@ -713,15 +713,15 @@ namespace App.Controllers
 
                 // Chooses loose or pair at random while both kinds remain, then uses whichever is
                 // left.
-                if (randomPlayersCount > 0 && singlePlayerCount > 0)
+                if (randomPadsCount > 0 && singlePadsCount > 0)
                 {
                     isDouble = Random.value < 0.5;
                 }
-                else if (randomPlayersCount > 0)
+                else if (randomPadsCount > 0)
                 {
                     isDouble = false;
                 }
-                else if (singlePlayerCount > 0)
+                else if (singlePadsCount > 0)
                 {
                     isDouble = true;
                 }
@@ -736,12 +736,12 @@ namespace App.Controllers
 
                     result[shift] = RacingObjectType.SpeedBonus;
                     result[shift + 1] = RacingObjectType.SpeedBonus;
-                    singlePlayerCount -= 2;
+                    singlePadsCount -= 2;
                 }
                 else
                 {
                     result[shift] = RacingObjectType.SpeedBonus;
-                    randomPlayersCount -= 1;
+                    randomPadsCount -= 1;
                 }
 
                 lastIndex += step;
