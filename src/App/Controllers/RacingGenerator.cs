@@ -145,8 +145,7 @@ namespace App.Controllers
             // the object.
             if (_prototypes.TryGetValue(obj.Type, out var prototype))
             {
-                proto = prototype;
-                proto = Instantiate(proto.gameObject).GetComponent<PipeObject>();
+                proto = Instantiate(prototype.gameObject).GetComponent<PipeObject>();
             }
 
             if (proto == null)
@@ -260,9 +259,8 @@ namespace App.Controllers
             RacingGenerationParams genP,
             Dictionary<RacingObjectType, int> distr)
         {
-            var shootableGatesCount = 0;
             distr.TryGetValue(RacingObjectType.VirusGates, out var gatesCount);
-            shootableGatesCount = Mathf.RoundToInt(gatesCount * genP.GatesToShootableGatesPercent);
+            var shootableGatesCount = Mathf.RoundToInt(gatesCount * genP.GatesToShootableGatesPercent);
 
             if (shootableGatesCount <= 0)
                 return;
@@ -312,9 +310,7 @@ namespace App.Controllers
 
                 foreach (var t in tList)
                 {
-                    RacingObject projectileObj = null;
-
-                    projectileObj = new RacingObject
+                    var projectileObj = new RacingObject
                     {
                         Type = RacingObjectType.Projectiles
                     };
@@ -628,8 +624,7 @@ namespace App.Controllers
                 // The partner goes after the anchor if that position is free, otherwise before it.
                 // If neither is free, there is no partner.
                 var index2 = index + 1;
-                var ok = false;
-                ok = availableIndicesKeyHash.Contains(index2);
+                var ok = availableIndicesKeyHash.Contains(index2);
                 if (!ok)
                 {
                     index2 = index - 1;
@@ -755,7 +750,7 @@ namespace App.Controllers
         {
             var type = obj.Type;
             var prevType = prevObj == null ? RacingObjectType.None : prevObj.Type;
-            var prevAngle = (float) (prevObj == null ? 0f : prevObj.Angle);
+            var prevAngle = prevObj == null ? 0f : prevObj.Angle;
 
             obj.Angle = GetAngle(type, prevType, prevAngle);
 
