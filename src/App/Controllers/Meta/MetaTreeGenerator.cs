@@ -55,7 +55,7 @@ namespace App.Controllers.Meta
 
             // Extra branches go first to the nodes that require them, in stack order, and after
             // that to random lower nodes.
-            var list = Ditribute(bottomCount, topCount, (index, bc) =>
+            var list = Distribute(bottomCount, topCount, (index, bc) =>
             {
                 if(oneIndecies.Count > 0) 
                 {
@@ -202,7 +202,7 @@ namespace App.Controllers.Meta
             return UnityEngine.Random.Range(0, maxValue);
         }
 
-        public static List<List<int>> Ditribute(int bottomCount, int topCount, Func<int, int, int> getOverIndex)
+        public static List<List<int>> Distribute(int bottomCount, int topCount, Func<int, int, int> getOverIndex)
         {
             List<List<int>> list = new List<List<int>>();
             int k = topCount;
@@ -210,7 +210,7 @@ namespace App.Controllers.Meta
             // Every lower node takes c consecutive upper indices, and neighbours share one
             // endpoint (h advances by j-1). Example: top 5, bottom 2 gives c 3 and overs 0,
             // producing {0,1,2} and {2,3,4}.
-            int c = (int)(Math.Ceiling((float)k / (float)b));
+            int c = (int)(Math.Ceiling((float)k / b));
             int h = 0;
 
             // Upper nodes left over after the overlapping spans, which are handed as one extra
@@ -289,12 +289,12 @@ namespace App.Controllers.Meta
                     {
                         var el = lst[0];
 
-                        var lst2Neign = (i < list.Count - 1) ? list[i + 1] : null;
+                        var neighbour = (i < list.Count - 1) ? list[i + 1] : null;
 
-                        if(lst2Neign != null && lst2Neign.Count > 1)
+                        if(neighbour != null && neighbour.Count > 1)
                         {
-                            lst2Neign.TryRemove(el);
-                            lst.Add(lst2Neign.FirstItem());
+                            neighbour.TryRemove(el);
+                            lst.Add(neighbour.FirstItem());
                         }
                     }
                 }
