@@ -151,7 +151,7 @@ namespace App.Controllers.Meta
         /// Builds racing parameters for the next step; a null branch gives path complexity 0, and a
         /// null last step leaves LastRacingWasCritical at its default.
         /// </summary>
-        private RacingParams GenerateRacingPrams(Branch b, GameStep lastStep)
+        private RacingParams GenerateRacingParams(Branch b, GameStep lastStep)
         {
             RacingParams p = new RacingParams();
 
@@ -191,7 +191,7 @@ namespace App.Controllers.Meta
                 // one being created.
                 lastStep = _model.GameplaySteps.Peek();
             }
-            step.RacingParams = GenerateRacingPrams(step.Branch, lastStep);
+            step.RacingParams = GenerateRacingParams(step.Branch, lastStep);
             _model.GameplaySteps.Push(step);
             FireStateDone();
         }
