@@ -512,8 +512,7 @@ namespace App.Controllers.Meta
                 if(obj2.WithVirus) Stats.K2_2 = 30;
                 if(obj2.WithFog) Stats.K3_2 = 70;  
 
-                var b1Data = Branches[0].Data;
-                Stats.P1 = b1Data.P1;
+                Stats.P1 = Branches[0].Data.P1;
 
                 switch(next1Count)
                 {
@@ -688,7 +687,7 @@ namespace App.Controllers.Meta
                     
                     // поиск нового average
                     newAverage1 -= (value + v) / length;
-                    newAverage1 += (value + changes[i]) / length;;
+                    newAverage1 += (value + changes[i]) / length;
                     
                 }
 
