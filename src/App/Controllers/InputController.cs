@@ -115,7 +115,7 @@ namespace App.Controllers
 			if (Input.touchCount > 0)
 			{
 				Touch touch = Input.touches[0];
-				float percent = (float)touch.position.x;
+				float percent = touch.position.x;
 				percent /= Screen.width;
 				input = 2.0f * (percent - 0.5f);
 			}
