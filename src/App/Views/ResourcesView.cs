@@ -28,8 +28,8 @@ namespace App.Views
 
          // Refreshes on model changes and on explicit redraw requests; updates are ignored while
          // disabled.
-         _model.Resources.Changed.AddListener(OnMainResourcesChainged);
-         _viewModel.ResourcesRedrawRequest.AddListener(OnMainResourcesChainged);
+         _model.Resources.Changed.AddListener(OnMainResourcesChanged);
+         _viewModel.ResourcesRedrawRequest.AddListener(OnMainResourcesChanged);
       }
 
       private void OnDestroy()
@@ -45,7 +45,7 @@ namespace App.Views
          
          // Called after base.Enable, so IsEnabled is already true and the counters show current
          // values right away.
-         OnMainResourcesChainged();
+         OnMainResourcesChanged();
       }
 
       public override void Disable()
@@ -56,7 +56,7 @@ namespace App.Views
          base.Disable();
       }
 
-      private void OnMainResourcesChainged()
+      private void OnMainResourcesChanged()
       {
          if (IsEnabled)
          {
@@ -96,7 +96,7 @@ namespace App.Views
       {
          // Example: digits 1 gives mult 10, and 3.79 becomes 37.9, then 37, then 3.7. Negative
          // values truncate toward zero.
-         double mult = Mathf.Pow(10.0f, (float) digits);
+         double mult = Mathf.Pow(10.0f, digits);
          return (float) (Math.Truncate(mult * value) / mult);
       }
    }
