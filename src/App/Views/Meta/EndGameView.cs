@@ -32,10 +32,10 @@ namespace App.Views.Meta
             // Binding must run first; the stars and button fields are null until it fills them.
             SceneBindContainer.BindObjects(this, transform);
             _stars.Init();
-            _button.OnActivated.AddListener(OnButtonActiveted);
+            _button.OnActivated.AddListener(OnButtonActivated);
         }
 
-        private void OnButtonActiveted(TargetedUI sender)
+        private void OnButtonActivated(TargetedUI sender)
         {
             OnClosePressed.Invoke();
         }
