@@ -23,7 +23,7 @@ namespace App.Views.StartMenu
         public WeakEvent<Complexity> Selected = new WeakEvent<Complexity>();
 
         [SceneBind("EasyText")] private Text _easyText;
-        [SceneBind("NormalText")] private Text _normaText;
+        [SceneBind("NormalText")] private Text _normalText;
         [SceneBind("HardText")] private Text _hardText;
         [SceneBind("ExpertText")] private Text _expertText;
         [SceneBind("EasyButton", true)] private TargetedUI EasyRadioOn;
@@ -85,7 +85,7 @@ namespace App.Views.StartMenu
         public void Redraw()
         {
             _easyText.text = GetComplexityName(Complexity.Easy);
-            _normaText.text = GetComplexityName(Complexity.Medium);
+            _normalText.text = GetComplexityName(Complexity.Medium);
             _hardText.text = GetComplexityName(Complexity.Hard);
             _expertText.text = GetComplexityName(Complexity.Extreme);
             if (Logic.IsComplexityAvailable(_model, Complexity.Extreme, _staticData))
