@@ -42,7 +42,7 @@ namespace App.Views.Racing
             string newStats = _originalStatsText;
 
             // Bonus percentage, rounded. For example, 3 of 4 gathered gives 75.
-            int tmp = Mathf.RoundToInt(100f*result.BonusesGathered/result.TotalBonuses);
+            int bonusPercent = Mathf.RoundToInt(100f*result.BonusesGathered/result.TotalBonuses);
 
             int i = result.ObstacleHitCount;
             string color = string.Empty;
@@ -54,7 +54,7 @@ namespace App.Views.Racing
             color = i > 0 ? COLOR_BAD : COLOR_GOOD;
             newStats = newStats.Replace("%SPEEDPADS%", string.Format("<color={0}>{1}</color>", color, i));
 
-            i = tmp;
+            i = bonusPercent;
             color = COLOR_GOOD;
             // With no bonuses on the track, a dash replaces the percentage.
             if (result.TotalBonuses != 0)
