@@ -97,21 +97,20 @@ namespace App.Views.Meta
         /// <summary>
         /// Only the height changes, to the clicked node's y. The camera's x and z are kept.
         /// </summary>
-        private IEnumerator MoveCamera(bool j)
+        private IEnumerator MoveCamera(bool jump)
         {
-            var t1 = _testerView.ClickedTransform.position;
-            var t = Camera.main.transform;
-            var t2 = t.position;
-            yield return StartCoroutine(DrawVisual(j, t, new Vector3(t2.x, t1.y, t2.z)));
+            var clickedPosition = _testerView.ClickedTransform.position;
+            var camera = Camera.main.transform;
+            var cameraPosition = camera.position;
+            yield return StartCoroutine(DrawVisual(jump, camera, new Vector3(cameraPosition.x, clickedPosition.y, cameraPosition.z)));
         }
 
         /// <summary>
         /// A jump snaps into place. Otherwise the speed is delta/T, so the move takes about 0.5 s
         /// whatever the distance.
         /// </summary>
-        private IEnumerator DrawVisual(bool jump, Transform o, Vector3 t)
+        private IEnumerator DrawVisual(bool jump, Transform o, Vector3 target)
         {
-            var target = t;
             var delta = Vector3.Distance(o.position, target);
             if (delta > 1e-05f)
             {
