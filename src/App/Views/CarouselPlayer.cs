@@ -27,15 +27,15 @@ namespace App.Views
         private System.Action _cycleDoneCallback;
         private bool _isCycled;
 
-        public void Init(Image ac, Image fc, Text t, Image tb, ViewModel vm, Animator anim, System.Action OnCycleDoneCallback)
+        public void Init(Image activeImage, Image fakeImage, Text text, Image textBack, ViewModel viewModel, Animator anim, System.Action cycleDoneCallback)
         {
-            _activeImage = ac;
-            _fakeImage = fc;
-            _text = t;
-            _textBack = tb;
-            _viewModel = vm;
+            _activeImage = activeImage;
+            _fakeImage = fakeImage;
+            _text = text;
+            _textBack = textBack;
+            _viewModel = viewModel;
             _anim = anim;
-            _cycleDoneCallback = OnCycleDoneCallback;
+            _cycleDoneCallback = cycleDoneCallback;
         }
         
         public void Play(string[] items, bool showPageNumbers, bool isCycled)
