@@ -89,8 +89,7 @@ namespace App.Views
             {
                 if(_helmet != null)
                 {
-                    var v = !_helmet.enabled;
-                    _helmet.enabled = v;
+                    _helmet.enabled = !_helmet.enabled;
                     Log.Debug("helmet switch: {0}", _helmet.enabled);
                 }
             }
@@ -103,12 +102,10 @@ namespace App.Views
                 var pipe = GameObject.Find("__pipe__");
                 if (pipe != null)
                 {
-                    var value = false;
                     foreach (var r in pipe.GetComponentsInChildren<MeshRenderer>())
                     {
                         r.enabled = !r.enabled;
-                        value = r.enabled;
-                        Log.Debug("pipe switch: {0}", value);
+                        Log.Debug("pipe switch: {0}", r.enabled);
                     }
                 }
             }
