@@ -230,15 +230,15 @@ namespace App.Views.Meta
                 {
                     Node n = line[j];
                     NodeView nodeView = null;
-                    bool obj = ActiveComponent._viewModel.Nodes.TryGetValue(n, out nodeView);
+                    bool found = ActiveComponent._viewModel.Nodes.TryGetValue(n, out nodeView);
                     // A key whose view was destroyed reads as null, so the entry is dropped and
                     // the node is recreated.
-                    if (obj && nodeView == null)
+                    if (found && nodeView == null)
                     {
                         ActiveComponent._viewModel.Nodes.Remove(n);
-                        obj = false;
+                        found = false;
                     }
-                    if (!obj)
+                    if (!found)
                     {
                         // The final node reuses objects already placed in the scene instead of
                         // spawning one. FixedNode keeps it out of layout and drift.
@@ -246,7 +246,7 @@ namespace App.Views.Meta
                         {
                             FinalObject.transform.parent = Root;
                             FinalRoadsPoint.transform.parent = Root;
-                            var col = (SphereCollider)FinalObject.GetComponent<SphereCollider>();
+                            var col = FinalObject.GetComponent<SphereCollider>();
                             col.enabled = true;
                             nodeView = NodeView.Create(n, _linesRoot, this, FinalObject, FinalRoadsPoint);
                             nodeView.FixedNode = true;
@@ -612,7 +612,7 @@ namespace App.Views.Meta
             }
             else
             {
-                int mid = (int) Mathf.CeilToInt(lineSize / 2);
+                int mid = Mathf.CeilToInt(lineSize / 2);
                 int index = objectIndex - mid;
                 float commonShift = 0;
                 if (effectiveLineIndex != linesCount - 1)
