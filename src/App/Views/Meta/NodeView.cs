@@ -51,11 +51,11 @@ namespace App.Views.Meta
         /// Init must run before any Redraw: Redraw and MakeClickable read _treeView, and OnDestroy
         /// reads Node.
         /// </summary>
-        public void Init([NotNull] Node node, Transform LinesRoot, MetaTreeView treeView, Transform roadsAnchor)
+        public void Init([NotNull] Node node, Transform linesRoot, MetaTreeView treeView, Transform roadsAnchor)
         {
             OnInit();
 
-            _linesRoot = LinesRoot;
+            _linesRoot = linesRoot;
             _treeView = treeView;
 
             // Domes are looked up before anything else so the default passive dome shows from the
@@ -123,14 +123,14 @@ namespace App.Views.Meta
             {
                 GameObject dome = SceneFactory.Instantiate("MetaGame/dome");
 
-                GameObject complexityObject =
+                GameObject typeModel =
                     SceneFactory.InstantiateOrPrimitive("MetaGame/" + node.MetaObject.Data.Type);
 
-                complexityObject.transform.parent = dome.transform;
-                complexityObject.transform.localPosition = Vector3.zero;
-                complexityObject.transform.localRotation = Quaternion.identity;
+                typeModel.transform.parent = dome.transform;
+                typeModel.transform.localPosition = Vector3.zero;
+                typeModel.transform.localRotation = Quaternion.identity;
 
-                goMetaObject = complexityObject.gameObject;
+                goMetaObject = typeModel.gameObject;
 
                 // The inner model copies the dome's rotation settings so both spin together.
                 Rotater rDome = dome.GetOrCreate<Rotater>();
