@@ -126,9 +126,9 @@ namespace App.Views
             }
             
             // Values outside 0..1 are clamped, so 1.7 shows as a full ring and -0.2 as empty.
-            var time = Mathf.Clamp01(value);
+            var progress = Mathf.Clamp01(value);
             _radialProgress.enabled = enabled;
-            _radialProgress.fillAmount = time;
+            _radialProgress.fillAmount = progress;
         }
     }
 }

@@ -271,7 +271,7 @@ namespace App.Views
       {
          string layerName = animator.GetLayerName(layerIndex);
          int stateHash = UnityUtils.HashOnLayer(layerName, stateName);
-         int waithash = UnityUtils.HashOnLayer(layerName, "wait");
+         int waitHash = UnityUtils.HashOnLayer(layerName, "wait");
          animator.Play(stateHash);
 
          yield return new WaitForEndOfFrame();
@@ -291,7 +291,7 @@ namespace App.Views
             }
 
             stateHash = animator.GetCurrentAnimatorStateInfo(layerIndex).nameHash;
-         } while (stateHash != waithash);
+         } while (stateHash != waitHash);
       }
 
       private IEnumerator PlayAnimatorWithInterruption(Animator animator, string stateName, bool resetOnInterruption)

@@ -113,12 +113,12 @@ namespace App.Views
             // Particles fire 0.35 s after a star appears, placed on the star pointed to by
             // _currentStarIndex.
             Invoke("PlayParticles",  0.35f);
-            Animator anim2 = star.GetComponent<Animator>();
-            if (anim2 != null)
+            Animator animator = star.GetComponent<Animator>();
+            if (animator != null)
             {
                // A star without an Animator is not waited on, so the next star appears in the same
                // frame.
-               yield return StartCoroutine(anim2.WaitForAnimation(anim.ToString()));
+               yield return StartCoroutine(animator.WaitForAnimation(anim.ToString()));
             }
          }
       }

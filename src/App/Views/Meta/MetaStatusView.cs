@@ -174,16 +174,16 @@ namespace App.Views.Meta
 
 		}
 
-		IEnumerator AppearImage(Image image, float targeta)
+		IEnumerator AppearImage(Image image, float targetAlpha)
 		{
 			var color = Color.white;
 			color.a = 0;
 			image.color = color;
 			image.enabled = true;
 			// The loop ends because MoveTowards lands exactly on the target alpha.
-			while (image.color.a != targeta)
+			while (image.color.a != targetAlpha)
 			{
-				color.a = Mathf.MoveTowards(color.a, targeta, Time.smoothDeltaTime * targeta / VirusAppearTime);
+				color.a = Mathf.MoveTowards(color.a, targetAlpha, Time.smoothDeltaTime * targetAlpha / VirusAppearTime);
 				image.color = color;
 				yield return new WaitForEndOfFrame();
 			}
