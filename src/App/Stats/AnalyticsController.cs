@@ -85,11 +85,11 @@ namespace App.Stats
             {
                 result = gr;
 
-                var ww = stepsStack.Count;
+                var number = stepsStack.Count;
                 foreach (GameStep step in stepsStack)
                 {
-                    steps.Add(new StepStats(ww, step));
-                    ww--;
+                    steps.Add(new StepStats(number, step));
+                    number--;
                 }
 
                 steps.Reverse();
