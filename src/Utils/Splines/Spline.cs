@@ -205,12 +205,11 @@ namespace Utils.Splines
             float tt = Mathf.Clamp(t, 0.0001f, 0.9999f);
 
             float percent = (_nodes.Count - 1) * tt;
-            int   tesselatedSection   = (int)percent;
+            int   tesselatedStep      = (int)percent;
             
-            percent -= tesselatedSection;
+            percent -= tesselatedStep;
 
-            int   tesselatedStep = tesselatedSection;
-            int   nextStep       = tesselatedSection + 1;
+            int   nextStep       = tesselatedStep + 1;
 
             int previousSection = tesselatedStep;
             int nextSection     = nextStep;
@@ -358,7 +357,7 @@ namespace Utils.Splines
             int sectionsCount = _nodes.Count - 1;
 
             int tesselatedStep;
-            int tesselatedSectionIndex;
+            int previousSection;
             int nextStep;
             int nextSection;
 
@@ -367,13 +366,13 @@ namespace Utils.Splines
             for (int i = 0; i < sectionsCount + 1; i++)  
             {
                 tesselatedStep = i;
-                tesselatedSectionIndex = GetCycledIndex(i - 1, sectionsCount);
+                previousSection = GetCycledIndex(i - 1, sectionsCount);
                 nextStep = GetCycledIndex(i + 1, sectionsCount);
                 nextSection = GetCycledIndex(i + 2, sectionsCount);
 
                 _length += Vector3.Distance(_nodes[tesselatedStep].position, _nodes[nextStep].position);
 
-                _cache.AddRange(CalculateSplineSegment(_nodes[tesselatedSectionIndex].position, _nodes[tesselatedStep].position, _nodes[nextStep].position, _nodes[nextSection].position, SplineSegmentType.Middle));
+                _cache.AddRange(CalculateSplineSegment(_nodes[previousSection].position, _nodes[tesselatedStep].position, _nodes[nextStep].position, _nodes[nextSection].position, SplineSegmentType.Middle));
             }
         }
         
@@ -389,19 +388,16 @@ namespace Utils.Splines
             int   tesselatedStep      = (int)percent;
             percent -= tesselatedStep;
 
-            int tesselatedSection = tesselatedStep;
-            
-            // Here nextSection is the segment's end node and nextStep is the one after it.
-            int nextSection = GetCycledIndex(tesselatedStep + 1, sectionsCount);
-            int previousSection = GetCycledIndex(tesselatedSection - 1, sectionsCount);
-            int nextStep = GetCycledIndex(tesselatedSection + 2, sectionsCount);
+            int nextStep = GetCycledIndex(tesselatedStep + 1, sectionsCount);
+            int previousSection = GetCycledIndex(tesselatedStep - 1, sectionsCount);
+            int nextSection = GetCycledIndex(tesselatedStep + 2, sectionsCount);
 
             
             return CalculateHermitePointData(percent,
                                _nodes[previousSection].position, 
-                               _nodes[tesselatedSection].position, 
-                               _nodes[nextSection].position,
-                               _nodes[nextStep].position, 
+                               _nodes[tesselatedStep].position, 
+                               _nodes[nextStep].position,
+                               _nodes[nextSection].position, 
                                SplineSegmentType.Middle).position;
         }
         
@@ -413,11 +409,10 @@ namespace Utils.Splines
             if (t <= 0f) return _nodes[0].position;
 
             float percent             = (_nodes.Count - 1) * t;
-            int   floor               = Mathf.FloorToInt(percent);
-            percent -= floor;
+            int   tesselatedStep      = Mathf.FloorToInt(percent);
+            percent -= tesselatedStep;
 
-            int   tesselatedStep  = floor;
-            int   nextStep        = floor + 1;
+            int   nextStep        = tesselatedStep + 1;
 
             int previousSection = tesselatedStep;
             int nextSection     = nextStep;
