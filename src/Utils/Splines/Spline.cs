@@ -179,7 +179,7 @@ namespace Utils.Splines
         {
             // A node destroyed in the scene compares equal to null, which forces the list to be
             // re-read before tessellating.
-            IsSplineNeedToUpdate();
+            UpdateCurveIfNodeDestroyed();
 
             _cache.Clear();
 
@@ -284,7 +284,7 @@ namespace Utils.Splines
             }.transform;
         }
 
-        private void IsSplineNeedToUpdate()
+        private void UpdateCurveIfNodeDestroyed()
         {
             foreach (Transform node in _nodes)
             {
@@ -440,17 +440,17 @@ namespace Utils.Splines
         }
 
         /// <summary>
-        /// arrayLendth is the last valid index (Count - 1). With 4 nodes, -1 maps to 3, 4 maps to 0
+        /// lastIndex is the last valid index (Count - 1). With 4 nodes, -1 maps to 3, 4 maps to 0
         /// and 5 maps to 1. Only a single wrap is handled.
         /// </summary>
-        private int GetCycledIndex(int index, int arrayLendth)
+        private int GetCycledIndex(int index, int lastIndex)
         {
             if (index < 0)
-                return arrayLendth - Mathf.Abs(index) + 1;
+                return lastIndex - Mathf.Abs(index) + 1;
 
-            if (index > arrayLendth)
+            if (index > lastIndex)
             {
-                return index - arrayLendth - 1;
+                return index - lastIndex - 1;
             }
 
             return index;
