@@ -19,9 +19,9 @@ namespace Utils.Splines
             set => _division = value;
         }
 
-        public QuadraticBezier(Vector3 po, Vector3 p1, Vector3 p2)
+        public QuadraticBezier(Vector3 p0, Vector3 p1, Vector3 p2)
         {
-            _p0 = po;
+            _p0 = p0;
             _p1 = p1;
             _p2 = p2;
         }

@@ -138,11 +138,11 @@ namespace Utils.Splines
             UpdateCurve();
         }
         
-        public void AddPoint(Vector3 pisition)
+        public void AddPoint(Vector3 position)
         {
             Transform node = CreateSplineNodeTransform();
 
-            node.position = pisition;
+            node.position = position;
             UpdateCurve();
         }
 
