@@ -138,11 +138,11 @@ namespace Utils.Splines
             UpdateCurve();
         }
         
-        public void AddPoint(Vector3 pisition)
+        public void AddPoint(Vector3 position)
         {
             Transform node = CreateSplineNodeTransform();
 
-            node.position = pisition;
+            node.position = position;
             UpdateCurve();
         }
 
@@ -179,7 +179,7 @@ namespace Utils.Splines
         {
             // A node destroyed in the scene compares equal to null, which forces the list to be
             // re-read before tessellating.
-            IsSplineNeedToUpdate();
+            UpdateCurveIfNodeDestroyed();
 
             _cache.Clear();
 
@@ -205,12 +205,11 @@ namespace Utils.Splines
             float tt = Mathf.Clamp(t, 0.0001f, 0.9999f);
 
             float percent = (_nodes.Count - 1) * tt;
-            int   tesselatedSection   = (int)percent;
+            int   tesselatedStep      = (int)percent;
             
-            percent -= tesselatedSection;
+            percent -= tesselatedStep;
 
-            int   tesselatedStep = tesselatedSection;
-            int   nextStep       = tesselatedSection + 1;
+            int   nextStep       = tesselatedStep + 1;
 
             int previousSection = tesselatedStep;
             int nextSection     = nextStep;
@@ -285,7 +284,7 @@ namespace Utils.Splines
             }.transform;
         }
 
-        private void IsSplineNeedToUpdate()
+        private void UpdateCurveIfNodeDestroyed()
         {
             foreach (Transform node in _nodes)
             {
@@ -358,7 +357,7 @@ namespace Utils.Splines
             int sectionsCount = _nodes.Count - 1;
 
             int tesselatedStep;
-            int tesselatedSectionIndex;
+            int previousSection;
             int nextStep;
             int nextSection;
 
@@ -367,13 +366,13 @@ namespace Utils.Splines
             for (int i = 0; i < sectionsCount + 1; i++)  
             {
                 tesselatedStep = i;
-                tesselatedSectionIndex = GetCycledIndex(i - 1, sectionsCount);
+                previousSection = GetCycledIndex(i - 1, sectionsCount);
                 nextStep = GetCycledIndex(i + 1, sectionsCount);
                 nextSection = GetCycledIndex(i + 2, sectionsCount);
 
                 _length += Vector3.Distance(_nodes[tesselatedStep].position, _nodes[nextStep].position);
 
-                _cache.AddRange(CalculateSplineSegment(_nodes[tesselatedSectionIndex].position, _nodes[tesselatedStep].position, _nodes[nextStep].position, _nodes[nextSection].position, SplineSegmentType.Middle));
+                _cache.AddRange(CalculateSplineSegment(_nodes[previousSection].position, _nodes[tesselatedStep].position, _nodes[nextStep].position, _nodes[nextSection].position, SplineSegmentType.Middle));
             }
         }
         
@@ -389,19 +388,16 @@ namespace Utils.Splines
             int   tesselatedStep      = (int)percent;
             percent -= tesselatedStep;
 
-            int tesselatedSection = tesselatedStep;
-            
-            // Here nextSection is the segment's end node and nextStep is the one after it.
-            int nextSection = GetCycledIndex(tesselatedStep + 1, sectionsCount);
-            int previousSection = GetCycledIndex(tesselatedSection - 1, sectionsCount);
-            int nextStep = GetCycledIndex(tesselatedSection + 2, sectionsCount);
+            int nextStep = GetCycledIndex(tesselatedStep + 1, sectionsCount);
+            int previousSection = GetCycledIndex(tesselatedStep - 1, sectionsCount);
+            int nextSection = GetCycledIndex(tesselatedStep + 2, sectionsCount);
 
             
             return CalculateHermitePointData(percent,
                                _nodes[previousSection].position, 
-                               _nodes[tesselatedSection].position, 
-                               _nodes[nextSection].position,
-                               _nodes[nextStep].position, 
+                               _nodes[tesselatedStep].position, 
+                               _nodes[nextStep].position,
+                               _nodes[nextSection].position, 
                                SplineSegmentType.Middle).position;
         }
         
@@ -413,11 +409,10 @@ namespace Utils.Splines
             if (t <= 0f) return _nodes[0].position;
 
             float percent             = (_nodes.Count - 1) * t;
-            int   floor               = Mathf.FloorToInt(percent);
-            percent -= floor;
+            int   tesselatedStep      = Mathf.FloorToInt(percent);
+            percent -= tesselatedStep;
 
-            int   tesselatedStep  = floor;
-            int   nextStep        = floor + 1;
+            int   nextStep        = tesselatedStep + 1;
 
             int previousSection = tesselatedStep;
             int nextSection     = nextStep;
@@ -445,17 +440,17 @@ namespace Utils.Splines
         }
 
         /// <summary>
-        /// arrayLendth is the last valid index (Count - 1). With 4 nodes, -1 maps to 3, 4 maps to 0
+        /// lastIndex is the last valid index (Count - 1). With 4 nodes, -1 maps to 3, 4 maps to 0
         /// and 5 maps to 1. Only a single wrap is handled.
         /// </summary>
-        private int GetCycledIndex(int index, int arrayLendth)
+        private int GetCycledIndex(int index, int lastIndex)
         {
             if (index < 0)
-                return arrayLendth - Mathf.Abs(index) + 1;
+                return lastIndex - Mathf.Abs(index) + 1;
 
-            if (index > arrayLendth)
+            if (index > lastIndex)
             {
-                return index - arrayLendth - 1;
+                return index - lastIndex - 1;
             }
 
             return index;
