@@ -18,7 +18,7 @@ public class CachedSpline : MonoBehaviour
 
 	public float SegmentLength = 2f;
 	public float AngleThreshold = 1f;
-	private float _lastT = -1f;
+	private float _lastT = NOT_STARTED;
 
 	Dictionary<float, SplinePoint> _cache = new Dictionary<float, SplinePoint>();
 	
@@ -198,7 +198,7 @@ public class CachedSpline : MonoBehaviour
 		float startTime = Time.realtimeSinceStartup;
 
 		float t = 0;
-		_lastT = -1;
+		_lastT = NOT_STARTED;
 		_points.Clear();
 		Length = _spline.Length;
 		float segment = this.SegmentLength;
