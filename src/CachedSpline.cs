@@ -182,8 +182,7 @@ public class CachedSpline : MonoBehaviour
 
 	public void CreateCache(SplineWidget splineWidget)
 	{
-		var spline = splineWidget.Spline;
-		CreateCache(spline);
+		CreateCache(splineWidget.Spline);
 	}
 
 	/// <summary>
@@ -265,9 +264,7 @@ public class CachedSpline : MonoBehaviour
 		if (a == null || b == null)
 			return 0;
 
-		float angle = Vector3.Angle(a.tangent, b.tangent);
-
-		return angle;
+		return Vector3.Angle(a.tangent, b.tangent);
 	}
 
 	/// <summary>
@@ -326,14 +323,12 @@ public class CachedSpline : MonoBehaviour
 
 			// tangent keeps the unnormalized chord, so its length equals the distance from the
 			// previous sample.
-			var point = new SplinePoint
+			return new SplinePoint
 			{
 				tangent = a,
 				normal = bitangent,
 				T = t,
 				position = splinePos
 			};
-
-		return point;
 	}
 }
