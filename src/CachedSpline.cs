@@ -308,14 +308,14 @@ public class CachedSpline : MonoBehaviour
 		var normal1 = matrix.MultiplyVector(_splineCachedNormal).normalized;                                                                                               
 		// For unit p, (p × n) × p is n minus its part along p, so the normal ends up perpendicular
 		// to the new direction.
-		var bitangent = Vector3.Cross(Vector3.Cross(p, normal1), p); 
+		var normal = Vector3.Cross(Vector3.Cross(p, normal1), p); 
 
 
 		// Repeating the same t leaves the carried frame unchanged.
 		if (t != _lastT)
 		{
 			_splineCachedTangent = p; 
-			_splineCachedNormal = bitangent;
+			_splineCachedNormal = normal;
 			_splineCachedPos = splinePos;
 			_lastT = t;
 		}
@@ -326,7 +326,7 @@ public class CachedSpline : MonoBehaviour
 			return new SplinePoint
 			{
 				tangent = a,
-				normal = bitangent,
+				normal = normal,
 				T = t,
 				position = splinePos
 			};
