@@ -23,15 +23,15 @@ public class DistanceTargetActivator : MonoBehaviour
     private void FixedUpdate()
     {
         // Collected first so handlers can change the targets list without breaking the loop.
-        List<Target> _toActive = new List<Target>();
+        List<Target> toActivate = new List<Target>();
         foreach(var target in _targets)
         {
             if(Vector3.Distance(target.transform.position, transform.position) < MinDistance)
             {
-                _toActive.Add(target);
+                toActivate.Add(target);
             }
         }
-        foreach (var target in _toActive)
+        foreach (var target in toActivate)
         {
             EventHelper.Invoke(OnActivated, target);
         }
