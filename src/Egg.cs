@@ -22,15 +22,15 @@ public class Egg : MonoBehaviour
 		if (FindObjectsOfType<Egg>().Count() == 1) 
 		if (transform.parent != null)
         {
-            var parentRending = transform.parent.GetComponent<MeshRenderer>();
-            if (parentRending != null)
+            var parentRenderer = transform.parent.GetComponent<MeshRenderer>();
+            if (parentRenderer != null)
             {
                 // Resources.Load finds the texture only under a Resources folder, at the path
                 // Egg/egg.
-                var text = Resources.Load("Egg/egg") as Texture2D;
-                if (text != null && parentRending.material != null)
+                var texture = Resources.Load("Egg/egg") as Texture2D;
+                if (texture != null && parentRenderer.material != null)
                 {
-                    parentRending.material.mainTexture = text;
+                    parentRenderer.material.mainTexture = texture;
                 }                
             }
         }        
