@@ -18,7 +18,7 @@ public class CachedSpline : MonoBehaviour
 
 	public float SegmentLength = 2f;
 	public float AngleThreshold = 1f;
-	private float _lastT = -1f;
+	private float _lastT = NOT_STARTED;
 
 	Dictionary<float, SplinePoint> _cache = new Dictionary<float, SplinePoint>();
 	
@@ -182,8 +182,7 @@ public class CachedSpline : MonoBehaviour
 
 	public void CreateCache(SplineWidget splineWidget)
 	{
-		var spline = splineWidget.Spline;
-		CreateCache(spline);
+		CreateCache(splineWidget.Spline);
 	}
 
 	/// <summary>
@@ -198,7 +197,7 @@ public class CachedSpline : MonoBehaviour
 		float startTime = Time.realtimeSinceStartup;
 
 		float t = 0;
-		_lastT = -1;
+		_lastT = NOT_STARTED;
 		_points.Clear();
 		Length = _spline.Length;
 		float segment = this.SegmentLength;
@@ -265,9 +264,7 @@ public class CachedSpline : MonoBehaviour
 		if (a == null || b == null)
 			return 0;
 
-		float angle = Vector3.Angle(a.tangent, b.tangent);
-
-		return angle;
+		return Vector3.Angle(a.tangent, b.tangent);
 	}
 
 	/// <summary>
@@ -311,14 +308,14 @@ public class CachedSpline : MonoBehaviour
 		var normal1 = matrix.MultiplyVector(_splineCachedNormal).normalized;                                                                                               
 		// For unit p, (p × n) × p is n minus its part along p, so the normal ends up perpendicular
 		// to the new direction.
-		var bitangent = Vector3.Cross(Vector3.Cross(p, normal1), p); 
+		var normal = Vector3.Cross(Vector3.Cross(p, normal1), p); 
 
 
 		// Repeating the same t leaves the carried frame unchanged.
 		if (t != _lastT)
 		{
 			_splineCachedTangent = p; 
-			_splineCachedNormal = bitangent;
+			_splineCachedNormal = normal;
 			_splineCachedPos = splinePos;
 			_lastT = t;
 		}
@@ -326,14 +323,12 @@ public class CachedSpline : MonoBehaviour
 
 			// tangent keeps the unnormalized chord, so its length equals the distance from the
 			// previous sample.
-			var point = new SplinePoint
+			return new SplinePoint
 			{
 				tangent = a,
-				normal = bitangent,
+				normal = normal,
 				T = t,
 				position = splinePos
 			};
-
-		return point;
 	}
 }
