@@ -6,11 +6,11 @@ using UnityEngine;
 /// again every frame. OnPostRender runs only on a camera's object.
 /// </summary>
 public class GLDrawer : MonoBehaviour {
-	List<Square> _ob=new List<Square>();
+	List<Square> _squares=new List<Square>();
 
 	public Square Draw(Vector3 pos , float size , Color c){
 		var m = new Square ( pos , size , c );
-		_ob.Add(m);
+		_squares.Add(m);
 		return m ;
 	}
   
@@ -54,7 +54,7 @@ public class GLDrawer : MonoBehaviour {
 		// 12 with the cross diagonals.
 		GL.Begin(GL.LINES);
 
-		foreach(var square in _ob) {
+		foreach(var square in _squares) {
 			GL.Color (square.Color);
 			
 			Vertex3 (square.LL);
@@ -82,7 +82,7 @@ public class GLDrawer : MonoBehaviour {
 		GL.PopMatrix();
 		
 		// Emptying the queue here makes each Draw call last exactly one frame.
-		_ob.Clear();
+		_squares.Clear();
 	}
 	
     
