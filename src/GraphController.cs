@@ -81,8 +81,8 @@ public class GraphController : MonoBehaviour {
 				
 				o.transform.position = new Vector3 ( spacing * j , spacing * k , 0f);
 				
-				var go = o.gameObject.GetOrCreate<GraphNode>();
-				grid[j,k] = go;
+				var node = o.gameObject.GetOrCreate<GraphNode>();
+				grid[j,k] = node;
 			}}
 		
 		for ( var j=0;j < size; j++ ){
