@@ -156,12 +156,12 @@ public class HeadGesturesDetector : MonoBehaviour
     float l1H = keys[keys.Count / 2].HAngle;
     // Largest sideways deviation of the three samples; above MaxHAngle the motion is not treated
     // as a nod.
-    float l2H = Mathf.Max(keys[keys.Count - 1].HAngle, Mathf.Max(l0H, l1H));
+    float maxH = Mathf.Max(keys[keys.Count - 1].HAngle, Mathf.Max(l0H, l1H));
 
 
     // The middle sample must sit lower than both ends, i.e. down and back up; e.g. 90, 75, 88
     // gives a dip of 14.
-    if (a0 > a1 && a2 > a1 && MaxHAngle > l2H)
+    if (a0 > a1 && a2 > a1 && MaxHAngle > maxH)
     {
       float dif0 = (a0 + a2) / 2.0f - a1;
 
@@ -230,15 +230,15 @@ public class HeadGesturesDetector : MonoBehaviour
 
     // Projects the head direction onto the plane perpendicular to world right; the dot test then
     // rejects when the two differ by more than 60 degrees.
-    var lvel = Vector3.ProjectOnPlane(Head.forward, Vector3.right).normalized;
-    if (Vector3.Dot(lvel, Head.forward) < 0.5)
+    var projectedForward = Vector3.ProjectOnPlane(Head.forward, Vector3.right).normalized;
+    if (Vector3.Dot(projectedForward, Head.forward) < 0.5)
     {
       return null;//looking to down/up
     }
-    var point = Head.position + lvel * 20.0f;
+    var point = Head.position + projectedForward * 20.0f;
 
     // Angle is measured from straight down, so lifting the head raises it and a nod dips it.
-    return new Snapshot(Vector3.Angle(lvel, -1.0f * Vector3.up), Time.realtimeSinceStartup, point, Vector3.Angle(lvel, Head.forward));
+    return new Snapshot(Vector3.Angle(projectedForward, -1.0f * Vector3.up), Time.realtimeSinceStartup, point, Vector3.Angle(projectedForward, Head.forward));
 
   }
 
