@@ -121,7 +121,7 @@ public class OutlineEffect : MonoBehaviour
 
     public void UpdateParams()
     {
-        _applyMat.SetFloat("_OutlineWidth", (float)_width);
+        _applyMat.SetFloat("_OutlineWidth", _width);
         _applyMat.color = _color;
     }
 
