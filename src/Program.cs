@@ -115,7 +115,7 @@ public class Program : MonoBehaviour
 
         OVRSwitcher.IsOVR();
 
-        Screen.sleepTimeout = (int) SleepTimeout.NeverSleep;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
         // Volumes are zeroed before the cache is prepared, because otherwise they would be at 1.
         Sound.MusicVolume = 0; //again, else volume will be on 1
@@ -291,9 +291,9 @@ public class Program : MonoBehaviour
         Config cfg;
         LoadConfig(out cfg);
 
-        var _HTTPLoader = HTTPLoader.Create(new GameObject("downloader"));
+        var loader = HTTPLoader.Create(new GameObject("downloader"));
 
-        var gsloader = new GSLoader(_HTTPLoader);
+        var gsloader = new GSLoader(loader);
         // On success the sheets are cached as a json file next to the static data path.
         gsloader.LoadAllSheets(cfg.StaticDataSheetID, (json, success) =>
         {
@@ -309,7 +309,7 @@ public class Program : MonoBehaviour
             }
 
             // The temporary loader object is destroyed in both cases.
-            DestroyImmediate(_HTTPLoader.gameObject);
+            DestroyImmediate(loader.gameObject);
         });
     }
     
