@@ -103,7 +103,7 @@ public class SSDisplController : MonoBehaviour
 			_crossHairMaterial.SetPass(0);
 			// Integer halving comes before the cast. Example: 1921 by 1080 gives 960/1080, about
 			// 0.889. Half width suits a per-eye split screen.
-			float scale = (float)(Screen.width / 2) / (float)Screen.height;
+			float scale = (float)(Screen.width / 2) / Screen.height;
 			GL.LoadProjectionMatrix(Matrix4x4.identity);
 			
 			GL.modelview = Matrix4x4.identity;
