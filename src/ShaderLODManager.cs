@@ -25,8 +25,8 @@ public class ShaderLODManager : MonoBehaviour
 		}
 
 		// Squared-distance sentinel, roughly 1000 units. Objects farther away are never chosen.
-		float maxDot = 1000000.0f;								// find nearest object, shader pair
-		Shader maxShader = null;
+		float nearestSqrDist = 1000000.0f;								// find nearest object, shader pair
+		Shader nearestShader = null;
 		foreach (GameObject o in _objects)
 		{
 			MeshRenderer r = o.GetComponent<MeshRenderer>();
@@ -34,32 +34,32 @@ public class ShaderLODManager : MonoBehaviour
 			{
 				Vector3 vec = (o.transform.position - Camera.main.transform.position);
 				float dot = Vector3.Dot(vec, vec);
-				if (dot < maxDot)
+				if (dot < nearestSqrDist)
 				{
-					maxDot = dot;
+					nearestSqrDist = dot;
 					// Renderer.material creates an instance per renderer. maximumLOD is still set
 					// on the shader asset, so it affects every material using that shader.
-					maxShader = r.material.shader;
+					nearestShader = r.material.shader;
 				}
 			}
 		}
-		if (maxShader == null)
+		if (nearestShader == null)
 		{
 			return;
 		}
 		// Example: 100 units gives 10000, which is not under 7225 but is under 15625, so LOD is
 		// 100.
-		if (maxDot < maxLodDist * maxLodDist) 
+		if (nearestSqrDist < maxLodDist * maxLodDist) 
 		{
-			maxShader.maximumLOD = 200;
+			nearestShader.maximumLOD = 200;
 		}
-		else if (maxDot < medLodDist * medLodDist) 
+		else if (nearestSqrDist < medLodDist * medLodDist) 
 		{
-			maxShader.maximumLOD = 100;
+			nearestShader.maximumLOD = 100;
 		}
 		else 
 		{
-			maxShader.maximumLOD = 90;
+			nearestShader.maximumLOD = 90;
 		}
 	}
 }
