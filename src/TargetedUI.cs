@@ -127,7 +127,7 @@ public class TargetedUI : ActiveComponent
     }
     
     /// <summary>
-    /// _viewModel is not checked for null.
+    /// Does nothing while no view model is set.
     /// </summary>
     private void OnProgressUpdated(TriggeredTarget sender)
     {
