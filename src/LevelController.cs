@@ -67,8 +67,7 @@ public class LevelController : MonoBehaviour
     {
       var time = Time.realtimeSinceStartup;
       // E.g. 125.47 s shows as 02:05:47; minutes are not capped at 60.
-      var timeText = string.Format("{0:00}:{1:00}:{2:00}", Mathf.FloorToInt(time / 60.0f), Mathf.FloorToInt(time % 60.0f), (int)((time - (int)time) * 100));
-      TimerLabel.text = timeText;
+      TimerLabel.text = string.Format("{0:00}:{1:00}:{2:00}", Mathf.FloorToInt(time / 60.0f), Mathf.FloorToInt(time % 60.0f), (int)((time - (int)time) * 100));
     }
   }
 

@@ -40,8 +40,7 @@ public class ScenesLoader : MonoBehaviour
 	IEnumerator LoadAdditive(string sceneName)
 	{
 		// Additive loading keeps the current scene's objects alive.
-		AsyncOperation op = Application.LoadLevelAdditiveAsync(sceneName);
-		yield return op;		
+		yield return Application.LoadLevelAdditiveAsync(sceneName);
 	}
 
 	public void LoadScene(string sceneName)
@@ -50,7 +49,6 @@ public class ScenesLoader : MonoBehaviour
 	}
 	IEnumerator Load(string sceneName)
 	{
-		AsyncOperation op = Application.LoadLevelAsync(sceneName);
-		yield return op;
+		yield return Application.LoadLevelAsync(sceneName);
 	}
 }

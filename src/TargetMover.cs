@@ -80,9 +80,7 @@ public class TargetMover : MonoBehaviour
 
     // The object sits Radius units behind the rotated forward axis from center, so when rotated it
     // faces the center.
-    var pos = rotation * new Vector3(0, 0, -Radius) + center;
-
-    transform.position = pos;
+    transform.position = rotation * new Vector3(0, 0, -Radius) + center;
   }
 
 }
