@@ -34,7 +34,7 @@ public class AssistantProxy : ActiveComponent
         _viewModel.SceneFadeStarted.AddListener(InterruptBySceneFade);
         _viewModel.SceneFadeded.AddListener(InterruptBySceneFade);
         _viewModel.RacingCountdownStart.AddListener(OnRacingCountDownStart);
-        _model.Resources.Changed.AddListener(OnMainResourcesChainged);
+        _model.Resources.Changed.AddListener(OnMainResourcesChanged);
         _viewModel.CarouselSwitched.AddListener(OnCarouselSwitched);
         _viewModel.RacingEndScreenSwitched.AddListener(OnRacingEndScreenSwitched);
         _viewModel.StartFlight.AddListener(OnStartFlight);
@@ -63,7 +63,7 @@ public class AssistantProxy : ActiveComponent
     /// <summary>
     /// Runs on every resource change but acts only while racing.
     /// </summary>
-    private void OnMainResourcesChainged()
+    private void OnMainResourcesChanged()
     {
         if (_model.State == ScenarioState.Racing)
         {
