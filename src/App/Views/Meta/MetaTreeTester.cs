@@ -100,9 +100,9 @@ namespace App.Views.Meta
         private IEnumerator MoveCamera(bool jump)
         {
             var clickedPosition = _testerView.ClickedTransform.position;
-            var camera = Camera.main.transform;
-            var cameraPosition = camera.position;
-            yield return StartCoroutine(DrawVisual(jump, camera, new Vector3(cameraPosition.x, clickedPosition.y, cameraPosition.z)));
+            var cameraTransform = Camera.main.transform;
+            var cameraPosition = cameraTransform.position;
+            yield return StartCoroutine(DrawVisual(jump, cameraTransform, new Vector3(cameraPosition.x, clickedPosition.y, cameraPosition.z)));
         }
 
         /// <summary>
