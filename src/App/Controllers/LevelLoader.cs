@@ -21,8 +21,7 @@ namespace App.Controllers
 			{
 				Log.Debug("loading level {0}", id);
 			
-				AsyncOperation operation = Application.LoadLevelAsync(id);
-				yield return operation;
+				yield return Application.LoadLevelAsync(id);
 
 				Log.Debug("loading level done");
 			}
